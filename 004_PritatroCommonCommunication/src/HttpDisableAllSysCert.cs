@@ -1,0 +1,15 @@
+using System.Net.Http;
+
+namespace Pritatro.Common.Communication
+{
+    /// <summary>
+    /// POST with no body; success depends only on the status code check in the base class.
+    /// </summary>
+    public class HttpDisableAllSysCert : HttpMessageBase
+    {
+        public HttpDisableAllSysCert() :
+             base(HttpMethod.Post, HttpWrapperConstants.DisableAllSysCA)
+        {
+        }
+    }
+}
