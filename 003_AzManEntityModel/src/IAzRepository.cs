@@ -9,7 +9,14 @@ namespace AzMan.EntityModel
     {
         None,
         Read,
-        Write
+        Write,
+        ReadOnly,
+        ReadWrite,
+        ReadWriteSerializable,
+        DirtyRead,
+        SinglePhaseWrite,
+        ReadUncommitted,
+        ReadCommitted
     }
 
     /// <summary>
