@@ -13,6 +13,8 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 export MONO_IOMAP=all
 
+gcc -shared -fPIC -O2 -o stubs/advapi32/libadvapi32.so stubs/advapi32/advapi32.c || exit 1
+
 dotnet build Security.sln -c Release -nologo -v q || exit 1
 
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
