@@ -13,6 +13,9 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 export MONO_IOMAP=all
 
+# the password vault stand-in, copied beside PasswordVaultAPI.dll by its project
+gcc -shared -fPIC -O2 -o stubs/pwvault/libpwvault.so stubs/pwvault/pwvault.c || exit 1
+
 dotnet build Security.sln -c Release -nologo -v q || exit 1
 
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
