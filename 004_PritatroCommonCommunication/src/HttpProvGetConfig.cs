@@ -9,7 +9,7 @@ namespace Pritatro.Common.Communication
     /// </summary>
     public class HttpProvGetConfig : HttpMessageBase
     {
-        private byte[] ConfigFileData;
+        public byte[] ConfigFileData;
 
         public HttpProvGetConfig(string fileTag) :
              base(System.Net.Http.HttpMethod.Get, HttpWrapperConstants.ProvConfig)
@@ -20,10 +20,9 @@ namespace Pritatro.Common.Communication
             // example "a b" becomes "a%20b".
             var encodedTag = Uri.EscapeDataString(fileTag);
             var query = "?FileTag=" + encodedTag;
-            // Appends the query to the relative path; new Uri(string) accepts only an absolute
-            // URI, so a relative path here throws UriFormatException.
+            // Appends the query to the relative path, which stays relative to the base address.
             var newUri = RequestMessage.RequestUri.OriginalString + query;
-            RequestMessage.RequestUri = new Uri(newUri);
+            RequestMessage.RequestUri = new Uri(newUri, UriKind.Relative);
         }
 
         public override void HandleResponse(HttpResponseMessage response)

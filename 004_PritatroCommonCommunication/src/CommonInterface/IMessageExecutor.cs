@@ -1,0 +1,9 @@
+namespace Pritatro.Common.Communication.CommonInterface
+{
+    /// <summary>
+    /// Sends messages to one device; the sequence managers are built on one.
+    /// </summary>
+    public interface IMessageExecutor
+    {
+    }
+}
