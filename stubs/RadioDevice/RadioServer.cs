@@ -215,6 +215,7 @@ namespace RadioDevice
                     Firmware = body;
                     break;
                 case "POST packageFile":
+                    KeepCodeplug(body);
                     Packages.Add(body);
                     break;
                 case "POST certificate/installCACert":
@@ -315,6 +316,25 @@ namespace RadioDevice
             }
             m_CollectionCount++;
             return new KeyValuePair<string, byte[]>("collection" + m_CollectionCount + ".zip", zip.ToArray());
+        }
+
+        /// <summary>
+        /// A package is a zip whose Manifest.xml lists its components; a Codeplug component becomes
+        /// the radio's LMRCodePlug file.
+        /// </summary>
+        private void KeepCodeplug(byte[] package)
+        {
+            using (var zip = new ZipArchive(new MemoryStream(package)))
+            {
+                var manifest = XDocument.Load(zip.GetEntry("Manifest.xml").Open());
+                foreach (var component in manifest.Descendants("component").Where(c => c.Element("fileType").Value.Trim() == "Codeplug"))
+                {
+                    var fileName = component.Element("fileName").Value.Trim();
+                    var codeplug = new MemoryStream();
+                    zip.GetEntry(fileName).Open().CopyTo(codeplug);
+                    Files["LMRCodePlug"] = new KeyValuePair<string, byte[]>(fileName, codeplug.ToArray());
+                }
+            }
         }
 
         /// <summary>

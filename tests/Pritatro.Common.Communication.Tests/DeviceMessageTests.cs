@@ -155,11 +155,17 @@ namespace Pritatro.Common.Communication.Tests
         [Fact]
         public void PackageProvisioning_SendsThePackage_EmptyReplyGivesNoCollection()
         {
+            var package = new MemoryStream();
+            using (var zip = new ZipArchive(package, ZipArchiveMode.Create, true))
+            using (var manifest = new StreamWriter(zip.CreateEntry("Manifest.xml").Open()))
+            {
+                manifest.Write("<PBBP><action>reboot</action></PBBP>");
+            }
             OpenSession();
 
-            var provisioning = Send(new HttpPackageProvisioning(TempFile(Bytes), true));
+            var provisioning = Send(new HttpPackageProvisioning(TempFile(package.ToArray()), true));
 
-            Assert.Equal(Bytes, device.Packages.Single());
+            Assert.Equal(package.ToArray(), device.Packages.Single());
             Assert.Null(provisioning.ResponseData);
         }
 
