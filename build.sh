@@ -13,6 +13,9 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 export MONO_IOMAP=all
 
+# the password vault stand-in, copied beside PasswordVaultAPI.dll by its project
+gcc -shared -fPIC -O2 -o stubs/pwvault/libpwvault.so stubs/pwvault/pwvault.c || exit 1
+# the advapi32 stand-in, copied beside AzMan.dll by its project
 gcc -shared -fPIC -O2 -o stubs/advapi32/libadvapi32.so stubs/advapi32/advapi32.c || exit 1
 
 dotnet build Security.sln -c Release -nologo -v q || exit 1
