@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Common.CommandTrees;
+using System.Data.Entity.Infrastructure.Interception;
 using System.Data.Entity.SqlServer;
 using System.Data.SQLite;
 
@@ -21,11 +22,13 @@ namespace SqlServerStandIn
         private const string ManifestToken = "2008";
 
         /// <summary>
-        /// From the first use on, every SQLite connection that opens gets the missing tables.
+        /// From the first use on, every SQLite connection that opens gets the missing tables, and
+        /// what EF runs under an ambient transaction goes through that transaction's connection.
         /// </summary>
         static SqlServerProviderServices()
         {
             SQLiteConnection.Changed += SqlServerSchema.OnConnectionChanged;
+            DbInterception.Add(new SqlServerTransactionInterceptor());
         }
 
         private SqlServerProviderServices()

@@ -1,6 +1,7 @@
 // Stands in for the SQL Server database's tables: in a SQLite file that lacks them it creates the
 // tables of AzmanContext (the Az tables and the aspnet_Roles and aspnet_Users tables that the model
-// maps), in SQL Server's column types and with their keys.
+// maps) and the other aspnet tables that the role and membership providers keep, in SQL Server's
+// column types and with their keys.
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -20,6 +21,16 @@ namespace SqlServerStandIn
             { "aspnet_Users", "CREATE TABLE [aspnet_Users] ([ApplicationId] uniqueidentifier NOT NULL, [UserId] uniqueidentifier NOT NULL PRIMARY KEY, " +
                 "[UserName] nvarchar(256) NOT NULL, [LoweredUserName] nvarchar(256) NOT NULL, [MobileAlias] nvarchar(16) NULL, " +
                 "[IsAnonymous] bit NOT NULL DEFAULT 0, [LastActivityDate] datetime NOT NULL, UNIQUE ([ApplicationId], [LoweredUserName]))" },
+            { "aspnet_Applications", "CREATE TABLE [aspnet_Applications] ([ApplicationName] nvarchar(256) NOT NULL, " +
+                "[LoweredApplicationName] nvarchar(256) NOT NULL UNIQUE, [ApplicationId] uniqueidentifier NOT NULL PRIMARY KEY, [Description] nvarchar(256) NULL)" },
+            { "aspnet_UsersInRoles", "CREATE TABLE [aspnet_UsersInRoles] ([UserId] uniqueidentifier NOT NULL REFERENCES [aspnet_Users] ([UserId]), " +
+                "[RoleId] uniqueidentifier NOT NULL REFERENCES [aspnet_Roles] ([RoleId]), PRIMARY KEY ([UserId], [RoleId]))" },
+            { "aspnet_Membership", "CREATE TABLE [aspnet_Membership] ([ApplicationId] uniqueidentifier NOT NULL, " +
+                "[UserId] uniqueidentifier NOT NULL PRIMARY KEY REFERENCES [aspnet_Users] ([UserId]), [Password] nvarchar(128) NOT NULL, " +
+                "[PasswordSalt] nvarchar(128) NOT NULL, [Email] nvarchar(256) NULL, [LoweredEmail] nvarchar(256) NULL, " +
+                "[PasswordQuestion] nvarchar(256) NULL, [PasswordAnswer] nvarchar(128) NULL, [IsApproved] bit NOT NULL, [IsLockedOut] bit NOT NULL, " +
+                "[CreateDate] datetime NOT NULL, [LastLoginDate] datetime NOT NULL, [LastPasswordChangedDate] datetime NOT NULL, " +
+                "[LastLockoutDate] datetime NOT NULL, [FailedPasswordAttemptCount] int NOT NULL, [Comment] ntext NULL)" },
             { "AzAccessLevel", "CREATE TABLE [AzAccessLevel] ([ID] uniqueidentifier NOT NULL PRIMARY KEY, [Name] nvarchar NOT NULL, [Data] nvarchar NOT NULL, " +
                 "[ReadOnly] bit NOT NULL, [CheckSum] varbinary NOT NULL, [CreationDate] datetime NOT NULL, [LastModifiedDate] datetime NOT NULL)" },
             { "AzGlobalLookup", "CREATE TABLE [AzGlobalLookup] ([ID] uniqueidentifier NOT NULL PRIMARY KEY, [CurrentRID] int NOT NULL, " +
