@@ -17,7 +17,7 @@ using System.Transactions;
 
 namespace SqlServerStandIn
 {
-    public static class SqlServerTransactions
+    internal static class SqlServerTransactions
     {
         private static readonly Dictionary<string, Shared> Connections = new Dictionary<string, Shared>();
         private static int savepoints;
