@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ASK.Core.DB.ConfigurableFieldDataAccess;
-using ASK.Core.Data;
 using AzMan.EntityModel;
-using Pritatro.ZALTALIN.ACP.ASK.DAO;
 using ASK.Core;
 
 namespace ASKAdminLib

@@ -1,9 +1,4 @@
-using ASK.Core.DB.ConfigurableFieldDataAccess;
-using ASK.Core.Data;
-using ASK.DAL.AzManData;
-using Pritatro.ZALTALIN.ACP.ASK.DAO;
 using AzMan.EntityModel;
-using AzMan.EntityModel.Database;
 using System;
 
 namespace ASKAdminLib
