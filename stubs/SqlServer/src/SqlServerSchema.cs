@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
 {
@@ -76,7 +77,8 @@ namespace SqlServerStandIn
             {
                 if (!existing.Contains(table.Key))
                 {
-                    using (SQLiteCommand command = new SQLiteCommand(table.Value, connection))
+                    // Text compares without case, as under SQL Server's default collation.
+                    using (SQLiteCommand command = new SQLiteCommand(Regex.Replace(table.Value, @"nvarchar(\(\d+\))?", "$0 COLLATE NOCASE"), connection))
                     {
                         command.ExecuteNonQuery();
                     }
