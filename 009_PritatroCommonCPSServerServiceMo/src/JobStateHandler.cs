@@ -306,7 +306,7 @@ namespace Pritatro.CommonCPS.Server.ServiceModel
                     NewJobStatus = JobStatus.canceled, NewCruncherStatus = CruncherStatus.crunch_ready},                         //116
             new Status { OldJobStatus = JobStatus.queued, OldCruncherStatus = null,
                     NewJobStatus = JobStatus.canceled, NewCruncherStatus = CruncherStatus.crunch_ready},                         //117
-            new Status { OldJobStatus = JobStatus.ready_to_release, OldCruncherStatus = CruncherStatus.crunch_ready,
+            new Status { OldJobStatus = JobStatus.release_ready, OldCruncherStatus = CruncherStatus.crunch_ready,
                     NewJobStatus = JobStatus.canceled, NewCruncherStatus = CruncherStatus.crunch_ready},                         //118
             new Status { OldJobStatus = JobStatus.transfer_pending, OldCruncherStatus = CruncherStatus.crunch_ready,
                     NewJobStatus = JobStatus.canceled, NewCruncherStatus = CruncherStatus.crunch_ready},                         //119
@@ -347,7 +347,7 @@ namespace Pritatro.CommonCPS.Server.ServiceModel
                     NewJobStatus = JobStatus.finished, NewCruncherStatus = CruncherStatus.crunch_ready},                         //136
             new Status { OldJobStatus = JobStatus.queued_retry, OldCruncherStatus = CruncherStatus.crunch_pending,
                     NewJobStatus = JobStatus.finished, NewCruncherStatus = CruncherStatus.crunch_ready},                         //137
-            new Status { OldJobStatus = JobStatus.ready_to_release, OldCruncherStatus = CruncherStatus.crunch_ready,
+            new Status { OldJobStatus = JobStatus.release_ready, OldCruncherStatus = CruncherStatus.crunch_ready,
                     NewJobStatus = JobStatus.finished, NewCruncherStatus = CruncherStatus.crunch_ready},                         //138
             new Status { OldJobStatus = JobStatus.transfer_pending, OldCruncherStatus = CruncherStatus.crunch_ready,
                     NewJobStatus = JobStatus.finished, NewCruncherStatus = CruncherStatus.crunch_ready},                         //139
