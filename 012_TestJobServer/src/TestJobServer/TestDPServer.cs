@@ -128,7 +128,7 @@ namespace TestJobServer
             //Offp
             if (IsOffPTesting())
             {
-                DirectoryInfo offP_TestData = new DirectoryInfo("TestDatas\\OffP\\");
+                DirectoryInfo offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
 
                 // In offline testing, starting a job renames its ".PendingDP" summary file to
                 // ".Executing". That way it stops appearing in the wired pending list.
@@ -137,7 +137,7 @@ namespace TestJobServer
                 if (match.Any())
                 {
                     var jobSummaryFileInfo = match.First();
-                    var newPath = Path.GetFullPath(Path.Combine("TestDatas\\OffP\\",
+                    var newPath = Path.GetFullPath(Path.Combine(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder,
                         jobSummaryFileInfo.Name.Replace(".PendingDP", ".Executing")));
                     // FileInfo.MoveTo throws when the target already exists, so a stale target is
                     // removed first.
@@ -311,7 +311,7 @@ namespace TestJobServer
         {
             // Offline testing is turned on just by the folder existing, relative to the current
             // working directory.
-            return Directory.Exists("TestDatas\\OffP\\");
+            return Directory.Exists(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
         }
 
         private Thread _threadServerEventGenerator;
@@ -458,7 +458,7 @@ namespace TestJobServer
             {
                 if (IsOffPTesting())
                 {
-                    var offP_TestData = new DirectoryInfo("TestDatas\\OffP\\");
+                    var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                     // First throws if the offline folder holds no last-PBA file.
                     var allFiles = offP_TestData.GetFiles().First(item => (item.Extension == TestConstants.OffP_Ext_LastPBA));
                     return File.ReadAllBytes(allFiles.FullName);
@@ -581,7 +581,7 @@ namespace TestJobServer
         {
             if (IsOffPTesting())
             {
-                var offP_TestData = new DirectoryInfo("TestDatas\\OffP\\");
+                var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                 // Rollback reverses the rename done at start, turning ".Executing" back into
                 // ".PendingDP".
                 var allPendingFiles = offP_TestData.GetFiles().Where(Test_Choose_Executing_JobSummary());
@@ -589,7 +589,7 @@ namespace TestJobServer
                 if (match.Any())
                 {
                     var jobSummaryFileInfo = match.First();
-                    var newPath = Path.GetFullPath(Path.Combine("TestDatas\\OffP\\",
+                    var newPath = Path.GetFullPath(Path.Combine(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder,
                        jobSummaryFileInfo.Name.Replace(".Executing", ".PendingDP")));
                     if (File.Exists(newPath))
                     {
@@ -645,7 +645,7 @@ namespace TestJobServer
                 // canceled when any canceled event file name contains it.
                 if (IsOffPTesting())
                 {
-                    var offP_TestData = new DirectoryInfo("TestDatas\\OffP\\");
+                    var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                     var all = offP_TestData.GetFiles().Where(Test_Choose_Canceled_JobSummary());
                     foreach (var uuid in downloadedStatusOffJobUuids)
                     {
@@ -671,7 +671,7 @@ namespace TestJobServer
             {
                 if (CheckServerAvailable())
                 {
-                    var offP_TestData = new DirectoryInfo("TestDatas\\OffP\\");
+                    var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
 
                     // Each pending summary file is read again on every call, so renames from start
                     // or rollback show up at once.
@@ -694,7 +694,7 @@ namespace TestJobServer
                     // The file name is built as "<uuid>_GetJobSummaryForDP" followed by the job
                     // summary extension.
                     return SerializationHelper.DataContract_DeSerialize<JobSummary>(
-                        Path.Combine(new DirectoryInfo("TestDatas\\OffP\\").Name,
+                        Path.Combine(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder,
                         String.Concat(jobUuid, "_GetJobSummaryForDP",
                         TestConstants.JobSummary_Ext)));
                 }
@@ -755,7 +755,7 @@ namespace TestJobServer
 
                 if (IsOffPTesting())
                 {
-                    var offP_TestData = new DirectoryInfo("TestDatas\\OffP\\");
+                    var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                     // Event files are never removed, so every event in the folder is pushed again
                     // every 3 seconds.
                     var all = offP_TestData.GetFiles().Where(item => (item.Extension == OffP.OffP_TestServerHelper.OffP_Ext_ClientEventInfo));

@@ -12,7 +12,7 @@ namespace TestJobServer
             {
                 path = Assembly.GetAssembly(typeof(Utility)).Location;
                 // Cuts the file name, leaving the folder that holds this assembly.
-                path = path.Substring(0, path.LastIndexOf('\\'));
+                path = path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar));
             }
 
             var testFolder = Path.Combine(path, TEST_FOLDER_NAME);

@@ -10,7 +10,7 @@ namespace TestJobServer.OffP
         /// These folders are relative, so they resolve against the process's current directory.
         /// </summary>
         public const string OffP_TestData_Resource_Folder = @"TestRS\OffP\";
-        public const string OffP_TestData_WorkSpace_Folder = @"TestDatas\OffP\";
+        public static readonly string OffP_TestData_WorkSpace_Folder = System.IO.Path.Combine("TestDatas", "OffP");
         /// <summary>
         /// Extensions are a dot plus the type name, matching how JpTestDataPackage files are found.
         /// </summary>

@@ -1,0 +1,10 @@
+namespace Pritatro.Common.CommonConfigFiles
+{
+    /// <summary>
+    /// Kind of server an executor works for.
+    /// </summary>
+    public enum ServerHostType
+    {
+        RM_SERVER
+    }
+}

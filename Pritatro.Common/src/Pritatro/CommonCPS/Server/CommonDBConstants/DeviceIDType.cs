@@ -1,0 +1,9 @@
+namespace Pritatro.CommonCPS.Server.CommonDBConstants
+{
+    /// <summary>
+    /// Kind of identifier a device is queried by.
+    /// </summary>
+    public enum DeviceIDType
+    {
+    }
+}

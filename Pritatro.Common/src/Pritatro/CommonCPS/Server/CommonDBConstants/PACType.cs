@@ -1,0 +1,9 @@
+namespace Pritatro.CommonCPS.Server.CommonDBConstants
+{
+    /// <summary>
+    /// Kind of package.
+    /// </summary>
+    public enum PACType
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pritatro.CommonCPS.Server.CommonDBConstants
+{
+    /// <summary>
+    /// Kind of a task inside a job.
+    /// </summary>
+    public enum TaskType
+    {
+        FWDL
+    }
+}
