@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 
 namespace ASK.Core
@@ -22,6 +23,22 @@ namespace ASK.Core
             Name = recordElement["AccessName"].InnerText.Trim();
             PrimaryKey = int.Parse(recordElement["FieldCode"].InnerText.Trim());
             ReadOnly = readOnly;
+
+            // A limited level carries the value ranges of its codeplug fields; an empty end reads
+            // back as null.
+            foreach (XmlNode rangeSetElement in recordElement.SelectNodes("FieldValueRangeRecSet"))
+            {
+                FieldValueRangeRecSet rangeSet = new FieldValueRangeRecSet(ushort.Parse(rangeSetElement["FieldID"].InnerText.Trim()));
+                foreach (XmlNode rangeElement in rangeSetElement.SelectNodes("AccessFieldValueRange"))
+                {
+                    AccessFieldValueRange range = new AccessFieldValueRange();
+                    range.FieldID = rangeSet.FieldID;
+                    range.Minimum = ReadRangeValue(rangeElement["Minimum"]);
+                    range.Maximum = ReadRangeValue(rangeElement["Maximum"]);
+                    rangeSet.Add(range);
+                }
+                FieldValueRanges.Add(rangeSet);
+            }
         }
 
         #endregion
@@ -36,6 +53,11 @@ namespace ASK.Core
         public int PrimaryKey { get; private set; }
 
         public bool ReadOnly { get; private set; }
+
+        /// <summary>
+        /// One set of value ranges for each codeplug field that a limited level limits.
+        /// </summary>
+        public List<FieldValueRangeRecSet> FieldValueRanges { get; } = new List<FieldValueRangeRecSet>();
 
         #endregion
 
@@ -52,8 +74,35 @@ namespace ASK.Core
             recordData += "\t<Record>\n";
             recordData += "\t\t<AccessName> " + Name + " </AccessName>\n";
             recordData += "\t\t<FieldCode> " + PrimaryKey + " </FieldCode>\n";
+            foreach (FieldValueRangeRecSet rangeSet in FieldValueRanges)
+            {
+                recordData += "\t\t<FieldValueRangeRecSet>\n";
+                recordData += "\t\t\t<FieldID> " + rangeSet.FieldID + " </FieldID>\n";
+                foreach (AccessFieldValueRange range in rangeSet)
+                {
+                    recordData += "\t\t\t<AccessFieldValueRange>\n";
+                    recordData += "\t\t\t\t<Minimum> " + range.Minimum + " </Minimum>\n";
+                    recordData += "\t\t\t\t<Maximum> " + range.Maximum + " </Maximum>\n";
+                    recordData += "\t\t\t</AccessFieldValueRange>\n";
+                }
+                recordData += "\t\t</FieldValueRangeRecSet>\n";
+            }
             recordData += "\t</Record>\n";
             return recordData;
+        }
+
+        #endregion
+
+        #region Private methods
+
+        private static uint? ReadRangeValue(XmlNode valueElement)
+        {
+            string value = valueElement.InnerText.Trim();
+            if (value == string.Empty)
+            {
+                return null;
+            }
+            return uint.Parse(value);
         }
 
         #endregion

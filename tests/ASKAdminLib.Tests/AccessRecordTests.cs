@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using ASK.Core;
+using AzMan.EntityModel;
+using Xunit;
+
+namespace ASKAdminLib.Tests
+{
+    /// <summary>
+    /// An access record with the value ranges of its codeplug fields, and the range set the range
+    /// editor binds to.
+    /// </summary>
+    public class AccessRecordTests
+    {
+        public AccessRecordTests()
+        {
+            File.Delete("azman.db");
+        }
+
+        private static AccessRecord ReadRecord(string xml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return new AccessRecord(doc.DocumentElement, false);
+        }
+
+        private static AccessRecord LimitedRecord(string name)
+        {
+            AccessRecord rec = ReadRecord("<Record><AccessName>" + name + "</AccessName><FieldCode>2</FieldCode></Record>");
+            FieldValueRangeRecSet unitIds = new FieldValueRangeRecSet(5);
+            unitIds.Add(new AccessFieldValueRange { Minimum = 0, Maximum = 20 });
+            unitIds.Add(new AccessFieldValueRange { Minimum = 30, Maximum = 0xFFFFFFFF });
+            unitIds.Add(new AccessFieldValueRange());
+            rec.FieldValueRanges.Add(unitIds);
+            rec.FieldValueRanges.Add(new FieldValueRangeRecSet(7));
+            return rec;
+        }
+
+        private static void AssertRanges(AccessRecord rec)
+        {
+            Assert.Equal(new ushort[] { 5, 7 }, rec.FieldValueRanges.Select(s => s.FieldID));
+            FieldValueRangeRecSet unitIds = rec.FieldValueRanges[0];
+            Assert.Equal(new uint?[] { 0, 30, null }, unitIds.Select(r => r.Minimum));
+            Assert.Equal(new uint?[] { 20, 0xFFFFFFFF, null }, unitIds.Select(r => r.Maximum));
+            Assert.All(unitIds, r => Assert.Equal(5, r.FieldID));
+            Assert.Empty(rec.FieldValueRanges[1]);
+        }
+
+        [Fact]
+        public void ToXMLString_ReadsBackWithTheFieldRanges()
+        {
+            AccessRecord rec = ReadRecord(LimitedRecord("Level").ToXMLString());
+
+            Assert.Equal("Level", rec.Name);
+            Assert.Equal(2, rec.PrimaryKey);
+            AssertRanges(rec);
+        }
+
+        [Fact]
+        public void AddSaveAccessLevel_SavedLevelReadsBackWithItsRanges_OnInsertAndOnUpdate()
+        {
+            IAzSystemKeyPermissionProvider provider = AzSystemKeyPermissionProvider.GetInstance();
+            AccessRecord rec = LimitedRecord("Level");
+
+            provider.AddSaveAccessLevel(ReadRecord("<Record><AccessName>Level</AccessName><FieldCode>2</FieldCode></Record>"));
+            Assert.Empty(ReadRecord(provider.GetAccessLevel("Level").Data).FieldValueRanges);
+            provider.AddSaveAccessLevel(rec);
+            AssertRanges(ReadRecord(provider.GetAccessLevel("Level").Data));
+
+            provider.DeleteAccessLevel("Level");
+            provider.AddSaveAccessLevel(rec);
+            AssertRanges(ReadRecord(provider.GetAccessLevel("Level").Data));
+        }
+
+        [Fact]
+        public void AccessFieldValueRange_NewRowIsValid_AndEveryChangeIsAnnounced()
+        {
+            AccessFieldValueRange range = new AccessFieldValueRange();
+            List<string> changed = new List<string>();
+            range.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            // An added row with both ends empty must not mark its field invalid.
+            Assert.True(range.IsValid);
+            Assert.Null(range.Minimum);
+            Assert.Null(range.Maximum);
+
+            // The validation rule swaps or widens the ends of the bound row itself.
+            range.Minimum = 20;
+            range.Maximum = 10;
+            range.IsValid = false;
+            range.ErrorMsg = "Error";
+            Assert.Equal(new[] { "Minimum", "Maximum", "IsValid", "ErrorMsg" }, changed);
+        }
+
+        [Fact]
+        public void FieldValueRangeRecSet_FindsAndRemovesRowsByIdentity()
+        {
+            FieldValueRangeRecSet ranges = new FieldValueRangeRecSet(3);
+            AccessFieldValueRange first = new AccessFieldValueRange { Minimum = 1, Maximum = 2 };
+            AccessFieldValueRange second = new AccessFieldValueRange { Minimum = 1, Maximum = 2 };
+            ranges.Add(first);
+            ranges.Add(second);
+
+            // The editor finds the edited row and removes the selected rows by the row object.
+            Assert.Equal(1, ranges.IndexOf(second));
+            Assert.True(ranges.Remove(second));
+            Assert.Same(first, ranges.Single());
+            Assert.False(ranges.Remove(new AccessFieldValueRange { Minimum = 1, Maximum = 2 }));
+        }
+    }
+}
