@@ -1,13 +1,7 @@
 using ASK.Core;
-using ASK.ACP.GUI.Framework;
 using System.Windows;
-using Pritatro.ZALTALIN.ACP.ASK.DAO;
 using Pritatro.ZALTALIN.ACP.ASK.BLO;
-using ASK.Core.DRD;
-using ASK.Core.Data;
 using ASKAdminLib.AccessLevel;
-using ASK.Core.DB.ConfigurableFieldDataAccess;
-using ASK.Core.DB.DAO;
 using AzMan.EntityModel;
 
 namespace ASKAdminLib

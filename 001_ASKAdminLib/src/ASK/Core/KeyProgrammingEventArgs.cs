@@ -1,0 +1,11 @@
+using System;
+
+namespace ASK.Core
+{
+    /// <summary>
+    /// Sent when the key programming mode changes.
+    /// </summary>
+    public class KeyProgrammingEventArgs : EventArgs
+    {
+    }
+}
