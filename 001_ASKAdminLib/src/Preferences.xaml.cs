@@ -16,6 +16,7 @@ namespace ASKAdminLib
     using System.Diagnostics.CodeAnalysis;
 
     using Control = System.Windows.Controls.Control;
+    using CpsResources = Pritatro.CommonCPS.ResourceRepository.Resources;
 
     /// <summary>
     ///     Preferences dialog.  User may select the language and the theme of the application
@@ -39,7 +40,7 @@ namespace ASKAdminLib
         //Default theme is Silver
 
         /// <summary>Localized name of the theme that was selected by the user</summary>
-        public string m_strThemeLocalized = Resources.Silver_ID;
+        public string m_strThemeLocalized = CpsResources.Silver_ID;
 
         /// <summary>List of available Themes for the UI</summary>
         public List<string> m_ThemesList = new List<string>();
@@ -51,7 +52,7 @@ namespace ASKAdminLib
         public List<string> m_LanguageList = new List<string>();
 
         /// <summary>Application Name</summary>
-        private readonly string APPLICATION_NAME = Resources.Application_Name;
+        private readonly string APPLICATION_NAME = CpsResources.Application_Name;
 
         /// <summary>Preference file</summary>
         public static readonly string m_PreferencesFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\Pritatro\\SysKeyAdmin\\AKAData.txt";
@@ -66,7 +67,7 @@ namespace ASKAdminLib
         public Preferences()
         {
             // Default values
-            this.m_strLangSelection = Resources.English_Language_ID;
+            this.m_strLangSelection = CpsResources.English_Language_ID;
 
             // Set the culture information language
             this.SetDialogCulture();
@@ -177,16 +178,16 @@ namespace ASKAdminLib
         {
             // Add to internal list the language strings and then add to the combo list
             // Note, culture info names cannot contain spaces!
-            this.m_LanguageList.Add(Resources.English_Language_ID);
+            this.m_LanguageList.Add(CpsResources.English_Language_ID);
             // The order here sets the combo indexes, and English must stay first because an
             // unmatched language selects index 0.
-            this.m_LanguageList.Add(Resources.French_Language_ID);
-            this.m_LanguageList.Add(Resources.Spanish_Language_ID);
-            this.m_LanguageList.Add(Resources.Portuguese_Language_ID);
-            this.m_LanguageList.Add(Resources.Hebrew_Language_ID);
-            this.m_LanguageList.Add(Resources.Russian_Language_ID);
-            this.m_LanguageList.Add(Resources.Chinese_Language_ID);
-            this.m_LanguageList.Add(Resources.Arabic_Language_ID);
+            this.m_LanguageList.Add(CpsResources.French_Language_ID);
+            this.m_LanguageList.Add(CpsResources.Spanish_Language_ID);
+            this.m_LanguageList.Add(CpsResources.Portuguese_Language_ID);
+            this.m_LanguageList.Add(CpsResources.Hebrew_Language_ID);
+            this.m_LanguageList.Add(CpsResources.Russian_Language_ID);
+            this.m_LanguageList.Add(CpsResources.Chinese_Language_ID);
+            this.m_LanguageList.Add(CpsResources.Arabic_Language_ID);
 
             foreach (string strLang in this.m_LanguageList)
             {
@@ -225,7 +226,7 @@ namespace ASKAdminLib
             {
                 // The handler is attached only after construction, so a failure logged here while
                 // the constructor runs may reach no handler.
-                this.RaiseLogEvent(OpResult.Error, Resources.Text_Flow_Direction_ID);
+                this.RaiseLogEvent(OpResult.Error, CpsResources.Text_Flow_Direction_ID);
             }
         }
 
@@ -282,14 +283,14 @@ namespace ASKAdminLib
         private void AddThemeSelectionStrings()
         {
             // Add to internal list the theme strings and then add to the combo list
-            this.m_ThemesList.Add(Resources.Silver_ID);
+            this.m_ThemesList.Add(CpsResources.Silver_ID);
             // The order here sets the combo index that each theme gets; Silver is first, so it is
             // the fallback at index 0.
-            this.m_ThemesList.Add(Resources.Black_Id);
-            this.m_ThemesList.Add(Resources.Police_Id);
-            this.m_ThemesList.Add(Resources.Fire_Id);
-            this.m_ThemesList.Add(Resources.Military_Id);
-            this.m_ThemesList.Add(Resources.Full_Color);
+            this.m_ThemesList.Add(CpsResources.Black_Id);
+            this.m_ThemesList.Add(CpsResources.Police_Id);
+            this.m_ThemesList.Add(CpsResources.Fire_Id);
+            this.m_ThemesList.Add(CpsResources.Military_Id);
+            this.m_ThemesList.Add(CpsResources.Full_Color);
 
             foreach (string strThemes in this.m_ThemesList)
             {
@@ -346,82 +347,82 @@ namespace ASKAdminLib
                 // the last matching test would win.
                 if (strInput == "ru")
                 {
-                    strRetVal = Resources.Russian_Language_ID;
+                    strRetVal = CpsResources.Russian_Language_ID;
                 }
 
                 if (strInput == "es")
                 {
-                    strRetVal = Resources.Spanish_Language_ID;
+                    strRetVal = CpsResources.Spanish_Language_ID;
                 }
 
                 if (strInput == "zh")
                 {
-                    strRetVal = Resources.Chinese_Language_ID;
+                    strRetVal = CpsResources.Chinese_Language_ID;
                 }
 
                 if (strInput == "fr")
                 {
-                    strRetVal = Resources.French_Language_ID;
+                    strRetVal = CpsResources.French_Language_ID;
                 }
 
                 if (strInput == "he")
                 {
-                    strRetVal = Resources.Hebrew_Language_ID;
+                    strRetVal = CpsResources.Hebrew_Language_ID;
                 }
 
                 if (strInput == "pt")
                 {
-                    strRetVal = Resources.Portuguese_Language_ID;
+                    strRetVal = CpsResources.Portuguese_Language_ID;
                 }
 
                 if (strInput == "en")
                 {
-                    strRetVal = Resources.English_Language_ID;
+                    strRetVal = CpsResources.English_Language_ID;
                 }
 
                 if (strInput == "ar")
                 {
-                    strRetVal = Resources.Arabic_Language_ID;
+                    strRetVal = CpsResources.Arabic_Language_ID;
                 }
             }
             else
             {
-                if (strInput == Resources.Russian_Language_ID)
+                if (strInput == CpsResources.Russian_Language_ID)
                 {
                     strRetVal = "ru";
                 }
 
-                if (strInput == Resources.Spanish_Language_ID)
+                if (strInput == CpsResources.Spanish_Language_ID)
                 {
                     strRetVal = "es";
                 }
 
-                if (strInput == Resources.Chinese_Language_ID)
+                if (strInput == CpsResources.Chinese_Language_ID)
                 {
                     strRetVal = "zh";
                 }
 
-                if (strInput == Resources.French_Language_ID)
+                if (strInput == CpsResources.French_Language_ID)
                 {
                     strRetVal = "fr";
                 }
 
-                if (strInput == Resources.Hebrew_Language_ID)
+                if (strInput == CpsResources.Hebrew_Language_ID)
                 {
                     strRetVal = "he";
                 }
 
-                if (strInput == Resources.Portuguese_Language_ID)
+                if (strInput == CpsResources.Portuguese_Language_ID)
                 {
                     strRetVal = "pt";
                 }
 
-                if (strInput == Resources.English_Language_ID)
+                if (strInput == CpsResources.English_Language_ID)
                 {
                     strRetVal = "en";
                 }
 
-                if (strInput == Resources.Arabic_Language_ID)
+                if (strInput == CpsResources.Arabic_Language_ID)
                 {
                     strRetVal = "ar";
                 }
@@ -439,27 +440,27 @@ namespace ASKAdminLib
             // Show the current theme
             if (this.m_strTheme == "Black")
             {
-                this.m_strThemeLocalized = Resources.Black_Id;
+                this.m_strThemeLocalized = CpsResources.Black_Id;
             }
             else if (this.m_strTheme == "Police")
             {
-                this.m_strThemeLocalized = Resources.Police_Id;
+                this.m_strThemeLocalized = CpsResources.Police_Id;
             }
             else if (this.m_strTheme == "Fire")
             {
-                this.m_strThemeLocalized = Resources.Fire_Id;
+                this.m_strThemeLocalized = CpsResources.Fire_Id;
             }
             else if (this.m_strTheme == "Military")
             {
-                this.m_strThemeLocalized = Resources.Military_Id;
+                this.m_strThemeLocalized = CpsResources.Military_Id;
             }
             else if (this.m_strTheme == "Full Color")
             {
-                this.m_strThemeLocalized = Resources.Full_Color;
+                this.m_strThemeLocalized = CpsResources.Full_Color;
             }
             else
             {
-                this.m_strThemeLocalized = Resources.Silver_ID;
+                this.m_strThemeLocalized = CpsResources.Silver_ID;
             }
 
             nIndex = this.adCmbThemes.Items.Count;
@@ -506,8 +507,8 @@ namespace ASKAdminLib
                 if (this.SavePreferencesFile(this.m_strLangSelection, this.m_strTheme, this.m_bExport) == false)
                 {
                     MessageBox.Show(
-                        Resources.Error_Saving_Langauge_Settings,
-                        Resources.Language_Selection,
+                        CpsResources.Error_Saving_Langauge_Settings,
+                        CpsResources.Language_Selection,
                         MessageBoxButton.OK,
                         MessageBoxImage.Asterisk,
                         MessageBoxResult.OK,
@@ -517,8 +518,8 @@ namespace ASKAdminLib
             catch
             {
                 MessageBox.Show(
-                    Resources.Unable_To_Set_Theme,
-                    Resources.Warning_Id,
+                    CpsResources.Unable_To_Set_Theme,
+                    CpsResources.Warning_Id,
                     MessageBoxButton.OK,
                     MessageBoxImage.Exclamation,
                     MessageBoxResult.OK,
@@ -549,8 +550,8 @@ namespace ASKAdminLib
                 // culture applies only after a restart.
                 this.m_strLangSelection = (string)this.adCmbLanguages.SelectedItem;
                 MessageBox.Show(
-                    Resources.Langauge_Settings_Will_Take_Effect,
-                    Resources.Language_Selection,
+                    CpsResources.Langauge_Settings_Will_Take_Effect,
+                    CpsResources.Language_Selection,
                     MessageBoxButton.OK,
                     MessageBoxImage.Asterisk,
                     MessageBoxResult.OK,
@@ -599,8 +600,8 @@ namespace ASKAdminLib
                 catch
                 {
                     MessageBox.Show(
-                        Resources.Help_Window_could_not_be_opened_the_requested_resource_is_in_use,
-                        Resources.Help,
+                        CpsResources.Help_Window_could_not_be_opened_the_requested_resource_is_in_use,
+                        CpsResources.Help,
                         MessageBoxButton.OK,
                         MessageBoxImage.Hand,
                         MessageBoxResult.OK,
@@ -610,8 +611,8 @@ namespace ASKAdminLib
             else
             {
                 MessageBox.Show(
-                    Resources.Help_AKA_Not_Installed,
-                    Resources.Help,
+                    CpsResources.Help_AKA_Not_Installed,
+                    CpsResources.Help,
                     MessageBoxButton.OK,
                     MessageBoxImage.Hand,
                     MessageBoxResult.OK,
@@ -676,23 +677,23 @@ namespace ASKAdminLib
             // This is the reverse of the mapping in InitializeThemeSelection. Both mappings and
             // the list in AddThemeSelectionStrings must name the same set of themes, or a theme
             // will save as Silver.
-            if (this.m_strThemeLocalized == Resources.Black_Id)
+            if (this.m_strThemeLocalized == CpsResources.Black_Id)
             {
                 this.m_strTheme = "Black";
             }
-            else if (this.m_strThemeLocalized == Resources.Police_Id)
+            else if (this.m_strThemeLocalized == CpsResources.Police_Id)
             {
                 this.m_strTheme = "Police";
             }
-            else if (this.m_strThemeLocalized == Resources.Fire_Id)
+            else if (this.m_strThemeLocalized == CpsResources.Fire_Id)
             {
                 this.m_strTheme = "Fire";
             }
-            else if (this.m_strThemeLocalized == Resources.Military_Id)
+            else if (this.m_strThemeLocalized == CpsResources.Military_Id)
             {
                 this.m_strTheme = "Military";
             }
-            else if (this.m_strThemeLocalized == Resources.Full_Color)
+            else if (this.m_strThemeLocalized == CpsResources.Full_Color)
             {
                 this.m_strTheme = "Full Color";
             }
