@@ -140,9 +140,9 @@ namespace ASKAdminLib
             }
             try
             {
-                // The selected item's string is mapped back to a KeyType, and the request stores
-                // its integer value.
-                int keyType = (int) ConvertBackToKeyType(cmboSysKeyType.SelectedValue.ToString());
+                // The combo box holds the KeyType values themselves, and the request stores the
+                // selected one's integer value.
+                int keyType = (int) (KeyType) cmboSysKeyType.SelectedValue;
                 string loggedInUser = WindowsIdentity.GetCurrent().Name;
 
                 // The public key is read from the named RSA container, so this name has to match

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using Microsoft.Win32;
 using SysEvMgr = System.Windows.Threading.Dispatcher;
-using AzMan = AzManEntityModel;
 using ASK.Core;
 using ASK.Interface;
 using ResourceRepository = Pritatro.CommonCPS.ResourceRepository;

@@ -480,6 +480,15 @@ namespace Pritatro.CommonCPS.ResourceRepository {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Enter a name for the system key..
+        /// </summary>
+        public static string Enter_System_Key_Name {
+            get {
+                return ResourceManager.GetString("Enter_System_Key_Name", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Error accessing the attached iButton..
         /// </summary>
         public static string Error_Accessing_Attached_iButton {
@@ -705,6 +714,15 @@ namespace Pritatro.CommonCPS.ResourceRepository {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Expiration Date:.
+        /// </summary>
+        public static string Expiration_Date_ID {
+            get {
+                return ResourceManager.GetString("Expiration_Date_ID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The attached iButton is expired..
         /// </summary>
         public static string Expired_iButton {
@@ -746,6 +764,24 @@ namespace Pritatro.CommonCPS.ResourceRepository {
         public static string Fire_Id {
             get {
                 return ResourceManager.GetString("Fire_Id", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Format Device.
+        /// </summary>
+        public static string Format_Device_ID {
+            get {
+                return ResourceManager.GetString("Format_Device_ID", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Format.
+        /// </summary>
+        public static string Format_ID {
+            get {
+                return ResourceManager.GetString("Format_ID", resourceCulture);
             }
         }
         
@@ -1587,11 +1623,38 @@ namespace Pritatro.CommonCPS.ResourceRepository {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The system key {0} was added..
+        /// </summary>
+        public static string System_Key_Successfully_Added {
+            get {
+                return ResourceManager.GetString("System_Key_Successfully_Added", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The system key was exported to {0}..
+        /// </summary>
+        public static string System_Key_Successfully_Exported {
+            get {
+                return ResourceManager.GetString("System_Key_Successfully_Exported", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The system key {0} was imported successfully..
         /// </summary>
         public static string System_Key_Successfully_Imported {
             get {
                 return ResourceManager.GetString("System_Key_Successfully_Imported", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The system key {0} was updated..
+        /// </summary>
+        public static string System_Key_Successfully_Updated {
+            get {
+                return ResourceManager.GetString("System_Key_Successfully_Updated", resourceCulture);
             }
         }
         

@@ -89,6 +89,24 @@ namespace ASKAdminLib.Tests
         }
 
         [Fact]
+        public void UpdateSystemKeyPermissionToDB_SavesNameAndExpiry_RefusesAnotherKeysName()
+        {
+            SecurityDocument.LoadAccessLevelsFromDB();
+            AccessRecord unlimited = SecurityDocument.GetAccessRecord(Resources.Unlimited_Access_ID);
+            AzSystemKeyPermission first = SecurityDocument.AddSystemKeyPermissionToDB("First", 0x1A2, 0, unlimited, true, null, 0);
+            SecurityDocument.AddSystemKeyPermissionToDB("Second", 0x1A3, 0, unlimited, true, null, 0);
+
+            SecurityDocument.UpdateSystemKeyPermissionToDB(first, "FIRST", unlimited, false, new DateTime(2031, 2, 3));
+            Exception ex = Assert.Throws<Exception>(() => SecurityDocument.UpdateSystemKeyPermissionToDB(first, "second", unlimited, true, null));
+
+            Assert.Equal(Resources.Exported_System_Key_Already_In_Database, ex.Message);
+            AzSystemKeyPermission stored = provider.GetSystemKeyPermission(first.ID);
+            Assert.Equal("FIRST", stored.Name);
+            Assert.Equal(new DateTime(2031, 2, 3), stored.ExpirationDate);
+            Assert.True(stored.ValidateCheckSum());
+        }
+
+        [Fact]
         public void DeleteSystemKeyPermissionToDB_RemovesTheKeyAndItsLimitedLevel()
         {
             SecurityDocument.LoadAccessLevelsFromDB();

@@ -110,6 +110,20 @@ namespace ASK.Core
         }
 
         /// <summary>
+        /// Saves a key's new name, access level and expiry. A name that another key has is refused as
+        /// on adding.
+        /// </summary>
+        public static AzSystemKeyPermission UpdateSystemKeyPermissionToDB(AzSystemKeyPermission sysKeyPermission, string name, AccessRecord rec, bool neverExpires, DateTime? expDate)
+        {
+            IAzSystemKeyPermissionProvider provider = AzSystemKeyPermissionProvider.GetInstance();
+            if (provider.GetSystemKeyPermissions(name).Any(p => p.ID != sysKeyPermission.ID))
+            {
+                throw new Exception(Resources.Exported_System_Key_Already_In_Database);
+            }
+            return provider.UpdateSystemKeyPermission(sysKeyPermission, name, rec, neverExpires, expDate);
+        }
+
+        /// <summary>
         /// Deletes a key; the provider also deletes its access level unless that is an unlimited one.
         /// </summary>
         public static void DeleteSystemKeyPermissionToDB(Guid id)
