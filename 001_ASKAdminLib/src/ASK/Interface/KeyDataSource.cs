@@ -1,0 +1,12 @@
+namespace ASK.Interface
+{
+    /// <summary>
+    /// Where a stored system key came from (AzSystemKeyPermission.Source).
+    /// </summary>
+    public enum KeyDataSource
+    {
+        IBUTTON_IMPORT = 0,
+        LEGACY_FILE_IMPORT = 1,
+        FILE_IMPORT = 2
+    }
+}
