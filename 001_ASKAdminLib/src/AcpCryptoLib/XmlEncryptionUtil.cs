@@ -17,6 +17,17 @@ namespace AcpCryptoLib
 
         #endregion
 
+        #region Constructor
+
+        static XmlEncryptionUtil()
+        {
+            // EncryptedXml finds the session key's algorithm by its URI through CryptoConfig, which
+            // lacks the XML encryption names under Mono.
+            CryptoConfig.AddAlgorithm(typeof(RijndaelManaged), EncryptedXml.XmlEncAES256Url);
+        }
+
+        #endregion
+
         #region Public methods
 
         /// <summary>
@@ -36,7 +47,7 @@ namespace AcpCryptoLib
             using (RijndaelManaged sessionKey = new RijndaelManaged())
             {
                 rsa.PersistKeyInCsp = false;
-                rsa.FromXmlString(rsaPublicKeyXml.Trim());
+                rsa.FromXmlString(rsaPublicKeyXml);
                 sessionKey.KeySize = 256;
 
                 EncryptedKey encryptedKey = new EncryptedKey();
