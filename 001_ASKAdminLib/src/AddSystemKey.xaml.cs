@@ -63,7 +63,7 @@ namespace ASKAdminLib
             try
             {
                 sysKeyPerm = SecurityDocument.AddSystemKeyPermissionToDB(name, masterKey.SystemID, masterKey.KeyType, accessRecord,
-                                                                         neverExpires, dpExpirationDate.SelectedDate, (int)KeyDataSource.MASTER_KEY);
+                                                                         neverExpires, dpExpirationDate.SelectedDate, (int)KeyDataSource.IBUTTON_IMPORT);
             }
             catch (Exception ex)
             {
