@@ -56,6 +56,18 @@ namespace ASK.Core
             return recordData;
         }
 
+        /// <summary>
+        /// The kind of key access this level grants, from its primary key.
+        /// </summary>
+        public KeyAccessLevelType GetKeyAccessLevelType()
+        {
+            if (PrimaryKey == (int)ASK.Interface.AccessLevelNames.UNLIMITEDWITHOUTWRITEPROTECT)
+                return KeyAccessLevelType.kFullWriteProtect;
+            if (PrimaryKey == (int)ASK.Interface.AccessLevelNames.UNLIMITED)
+                return KeyAccessLevelType.kNergal;
+            return KeyAccessLevelType.kLimited;
+        }
+
         #endregion
     }
 }
