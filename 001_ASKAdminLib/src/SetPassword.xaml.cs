@@ -7,7 +7,7 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using RMIBtnWrapperLib;
 using ASK.Core;
-using Pritatro.CommonCPS.ResourceRepository;
+using CpsResources = Pritatro.CommonCPS.ResourceRepository.Resources;
 #endregion
 
 namespace ASKAdminLib
@@ -125,7 +125,7 @@ namespace ASKAdminLib
 			{
 				// Culture detection failure is only logged, and the window keeps its default
 				// direction.
-				RaiseLogEvent(OpResult.Error, Resources.Text_Flow_Direction_ID);
+				RaiseLogEvent(OpResult.Error, CpsResources.Text_Flow_Direction_ID);
 			}
 		}
 
@@ -160,8 +160,8 @@ namespace ASKAdminLib
 			} 
 			catch 
 			{ 
-				MessageBox.Show(Resources.Password_Update_Error, 
-								Resources.Password_Update_Warning, 
+				MessageBox.Show(CpsResources.Password_Update_Error, 
+								CpsResources.Password_Update_Warning, 
 								MessageBoxButton.OK, 
 								MessageBoxImage.Asterisk, 
 								MessageBoxResult.OK, 
@@ -262,8 +262,8 @@ namespace ASKAdminLib
                         // match.
                         if (tempSerialNumber != localKey.SerialNumber)
                         {
-                            MessageBox.Show(Resources.Password_Serial_Number_Mismatch, 
-											Resources.Password_Update_Warning, 
+                            MessageBox.Show(CpsResources.Password_Serial_Number_Mismatch, 
+											CpsResources.Password_Update_Warning, 
 											MessageBoxButton.OK, 
 											MessageBoxImage.Exclamation, 
 											MessageBoxResult.OK, 
@@ -273,8 +273,8 @@ namespace ASKAdminLib
                     }
                     else
                     {
-                        MessageBox.Show(Resources.Multiple_iButton_Attched, 
-								        Resources.Password_Update_Warning, 
+                        MessageBox.Show(CpsResources.Multiple_iButton_Attched, 
+								        CpsResources.Password_Update_Warning, 
 								        MessageBoxButton.OK, 
 								        MessageBoxImage.Exclamation, 
 								        MessageBoxResult.OK, 
@@ -284,8 +284,8 @@ namespace ASKAdminLib
                 }
                 else
                 {
-                    MessageBox.Show(Resources.issue_Accessing_Attached_iButton, 
-									Resources.Password_Update_Warning, 
+                    MessageBox.Show(CpsResources.issue_Accessing_Attached_iButton, 
+									CpsResources.Password_Update_Warning, 
 									MessageBoxButton.OK, 
 									MessageBoxImage.Exclamation, 
 									MessageBoxResult.OK, 
@@ -308,8 +308,8 @@ namespace ASKAdminLib
                             {
                                 if (! AdvSysKeyManager.UpdateDeviceFileVersions(ref btnWrapper, ref localKey, out sMsg))
                                 {
-                                    MessageBox.Show(Resources.Password_Update_Error, 
-													Resources.Password_Update_Warning, 
+                                    MessageBox.Show(CpsResources.Password_Update_Error, 
+													CpsResources.Password_Update_Warning, 
 													MessageBoxButton.OK, 
 													MessageBoxImage.Asterisk, 
 													MessageBoxResult.OK, 
@@ -333,8 +333,8 @@ namespace ASKAdminLib
 							} 
 							catch 
 							{ 
-								MessageBox.Show(Resources.Password_Update_Error, 
-												Resources.Password_Update_Warning, 
+								MessageBox.Show(CpsResources.Password_Update_Error, 
+												CpsResources.Password_Update_Warning, 
 												MessageBoxButton.OK, 
 												MessageBoxImage.Asterisk, 
 												MessageBoxResult.OK, 
@@ -355,8 +355,8 @@ namespace ASKAdminLib
 							{
 								if (!AdvSysKeyManager.UpdateDeviceFileVersions(ref btnWrapper, ref localKey, out sMsg))
 								{
-									MessageBox.Show(Resources.Password_Update_Error, 
-													Resources.Password_Update_Warning, 
+									MessageBox.Show(CpsResources.Password_Update_Error, 
+													CpsResources.Password_Update_Warning, 
 													MessageBoxButton.OK, 
 													MessageBoxImage.Asterisk, 
 													MessageBoxResult.OK, 
@@ -380,8 +380,8 @@ namespace ASKAdminLib
                             }
                             catch 
                             {
-                                MessageBox.Show(Resources.Password_Update_Error, 
-												Resources.Password_Update_Warning, 
+                                MessageBox.Show(CpsResources.Password_Update_Error, 
+												CpsResources.Password_Update_Warning, 
 												MessageBoxButton.OK, 
 												MessageBoxImage.Asterisk, 
 												MessageBoxResult.OK, 
@@ -391,8 +391,8 @@ namespace ASKAdminLib
                         // Reusing the old password is rejected, again ignoring case.
                         if (OldPassword.Password.ToLower() == NewPassword.Password.ToLower())
                         {
-                            MessageBox.Show(Resources.PasswordNew_Is_Old, 
-											Resources.Password_Update_Warning, 
+                            MessageBox.Show(CpsResources.PasswordNew_Is_Old, 
+											CpsResources.Password_Update_Warning, 
 								            MessageBoxButton.OK, 
 											MessageBoxImage.Asterisk, 
 											MessageBoxResult.OK,
@@ -411,8 +411,8 @@ namespace ASKAdminLib
                             {
 								if (!AdvSysKeyManager.UpdateDeviceFileVersions(ref btnWrapper, ref localKey, out sMsg))
 								{
-									MessageBox.Show(Resources.Password_Update_Error, 
-													Resources.Password_Update_Warning, 
+									MessageBox.Show(CpsResources.Password_Update_Error, 
+													CpsResources.Password_Update_Warning, 
 													MessageBoxButton.OK, 
 													MessageBoxImage.Asterisk, 
 													MessageBoxResult.OK, 
@@ -439,8 +439,8 @@ namespace ASKAdminLib
             catch
             {
                 m_LastPinState = OperationState.PinFailed;
-                MessageBox.Show(Resources.Password_Update_Error, 
-							    Resources.Password_Update_Warning, 
+                MessageBox.Show(CpsResources.Password_Update_Error, 
+							    CpsResources.Password_Update_Warning, 
 							    MessageBoxButton.OK, 
 							    MessageBoxImage.Asterisk, 
 							    MessageBoxResult.OK, 
@@ -467,8 +467,8 @@ namespace ASKAdminLib
 			}
 			catch
 			{
-				MessageBox.Show(Resources.Password_Update_Error, 
-                                Resources.Password_Update_Warning, 
+				MessageBox.Show(CpsResources.Password_Update_Error, 
+                                CpsResources.Password_Update_Warning, 
                                 MessageBoxButton.OK, 
                                 MessageBoxImage.Asterisk, 
                                 MessageBoxResult.OK, 
@@ -503,8 +503,8 @@ namespace ASKAdminLib
 				}
 				catch
 				{
-					MessageBox.Show(Resources.Help_Window_could_not_be_opened_the_requested_resource_is_in_use, 
-									Resources.Help, 
+					MessageBox.Show(CpsResources.Help_Window_could_not_be_opened_the_requested_resource_is_in_use, 
+									CpsResources.Help, 
 									MessageBoxButton.OK, 
 									MessageBoxImage.Hand, 
 									MessageBoxResult.OK, 
@@ -513,8 +513,8 @@ namespace ASKAdminLib
 			}
 			else
 			{
-				MessageBox.Show(Resources.Help_AKA_Not_Installed, 
-								Resources.Help, 
+				MessageBox.Show(CpsResources.Help_AKA_Not_Installed, 
+								CpsResources.Help, 
 								MessageBoxButton.OK, 
 								MessageBoxImage.Hand, 
 								MessageBoxResult.OK, 
@@ -607,8 +607,8 @@ namespace ASKAdminLib
                     {
                         string existingPassword = string.Empty;
                         try { localKey.GetPswdFromIBtn(btnWrapper, ref existingPassword); }
-                        catch { MessageBox.Show(Resources.Password_Update_Error, 
-												Resources.Password_Update_Warning, 
+                        catch { MessageBox.Show(CpsResources.Password_Update_Error, 
+												CpsResources.Password_Update_Warning, 
 												MessageBoxButton.OK, 
 												MessageBoxImage.Asterisk, 
 												MessageBoxResult.OK, 
@@ -618,8 +618,8 @@ namespace ASKAdminLib
                         if (pswdBox.Password.ToLower() != existingPassword.ToLower())
                         {
                             bResult = false;
-                            MessageBox.Show(Resources.PasswordOld_Incorrect, 
-											Resources.Password_Update_Warning, 
+                            MessageBox.Show(CpsResources.PasswordOld_Incorrect, 
+											CpsResources.Password_Update_Warning, 
 											MessageBoxButton.OK, 
 											MessageBoxImage.Asterisk,
 											MessageBoxResult.OK, 
@@ -632,8 +632,8 @@ namespace ASKAdminLib
                     {
                         if (pswdBox.Password.ToLower() != NewPassword.Password.ToLower())
                         {
-                            MessageBox.Show(Resources.Password_Mismatch, 
-											Resources.Password_Update_Warning, 
+                            MessageBox.Show(CpsResources.Password_Mismatch, 
+											CpsResources.Password_Update_Warning, 
 											MessageBoxButton.OK, 
 											MessageBoxImage.Asterisk, 
 											MessageBoxResult.OK, 
