@@ -11,18 +11,27 @@ using Pritatro.CommonCPS.ResourceRepository;
 namespace ASK.Core
 {
     /// <summary>
-    /// The admin session's document: the access levels and system keys of the database, reached
-    /// through the system-key permission provider.
+    /// The admin session's document: the master keys loaded in this session, and the access levels
+    /// and system keys of the database, reached through the system-key permission provider.
     /// </summary>
     public static class SecurityDocument
     {
         #region Fields
 
+        private static ObservableCollection<KeyDataRecord> masterkeysList = new ObservableCollection<KeyDataRecord>();
         private static ObservableCollection<AzAccessLevel> accessLevelList = new ObservableCollection<AzAccessLevel>();
 
         #endregion
 
         #region Properties
+
+        /// <summary>
+        /// Master keys loaded from iButtons in this session.
+        /// </summary>
+        public static ObservableCollection<KeyDataRecord> MasterkeysList
+        {
+            get { return masterkeysList; }
+        }
 
         /// <summary>
         /// Access levels of the database, as last loaded or saved in this session.
