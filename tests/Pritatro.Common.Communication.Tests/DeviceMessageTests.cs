@@ -22,12 +22,17 @@ namespace Pritatro.Common.Communication.Tests
 
         protected RadioTestBase()
         {
+            device = new RadioServer(FreePort(), "secret");
+            executor = new HttpMessageExecutor(new Uri(device.Address));
+        }
+
+        protected static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            device = new RadioServer(port, "secret");
-            executor = new HttpMessageExecutor(new Uri(device.Address));
+            return port;
         }
 
         public void Dispose()
@@ -150,6 +155,24 @@ namespace Pritatro.Common.Communication.Tests
             Send(new HttpUpdateFirmware(TempFile(Bytes)));
 
             Assert.Equal(Bytes, device.Firmware);
+        }
+
+        [Fact]
+        public void UpdateFirmware_SameImageToASecondRadio()
+        {
+            var image = TempFile(Bytes);
+            using (var second = new RadioServer(FreePort(), "secret"))
+            {
+                var secondExecutor = new HttpMessageExecutor(new Uri(second.Address));
+                OpenSession();
+                secondExecutor.SendAndReceiveMessage(new HttpPasswordAuthenticate("secret"));
+
+                Send(new HttpUpdateFirmware(image));
+                secondExecutor.SendAndReceiveMessage(new HttpUpdateFirmware(image));
+
+                Assert.Equal(Bytes, device.Firmware);
+                Assert.Equal(Bytes, second.Firmware);
+            }
         }
 
         [Fact]

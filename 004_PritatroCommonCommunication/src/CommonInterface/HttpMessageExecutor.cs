@@ -28,13 +28,15 @@ namespace Pritatro.Common.Communication.CommonInterface
 
         /// <summary>
         /// Sends the request, waiting at most the message's ReadTimeout, and hands the response
-        /// to the message, which throws on a failed status.
+        /// to the message, which throws on a failed status. The request (with its content's file)
+        /// and the response are disposed once the message has read the response.
         /// </summary>
         public void SendAndReceiveMessage(HttpMessageBase msg)
         {
             using (var cancel = new CancellationTokenSource(msg.ReadTimeout))
+            using (msg.RequestMessage)
+            using (var response = m_Client.SendAsync(msg.RequestMessage, cancel.Token).GetAwaiter().GetResult())
             {
-                var response = m_Client.SendAsync(msg.RequestMessage, cancel.Token).GetAwaiter().GetResult();
                 msg.HandleResponse(response);
             }
         }
