@@ -1,7 +1,6 @@
 // Stands in for the broadband radio (PBB/Denali) and its provisioning/config ("TC") service:
 // starts RadioServer as a console program until it is stopped.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 
@@ -19,7 +18,7 @@ namespace RadioDevice
             var server = new RadioServer(int.Parse(args[0]), args[1]);
             if (args.Length == 3)
             {
-                server.Files["LMRCodePlug"] = new KeyValuePair<string, byte[]>(Path.GetFileName(args[2]), File.ReadAllBytes(args[2]));
+                server.HoldCodeplug(Path.GetFileName(args[2]), File.ReadAllBytes(args[2]));
             }
             Console.WriteLine("radio listening on {0}", server.Address);
             Thread.Sleep(Timeout.Infinite);

@@ -319,22 +319,52 @@ namespace RadioDevice
         }
 
         /// <summary>
-        /// A package is a zip whose Manifest.xml lists its components; a Codeplug component becomes
-        /// the radio's LMRCodePlug file.
+        /// A package is a zip whose Manifest.xml lists its components; a CodeplugValidation component
+        /// names in its target_check the radio the package is for, and a package for another radio
+        /// (serial or model) or whose validation file is no XML is refused. A Codeplug component
+        /// becomes the radio's LMRCodePlug file.
         /// </summary>
         private void KeepCodeplug(byte[] package)
         {
             using (var zip = new ZipArchive(new MemoryStream(package)))
             {
                 var manifest = XDocument.Load(zip.GetEntry("Manifest.xml").Open());
+                foreach (var component in manifest.Descendants("component").Where(c => c.Element("fileType").Value.Trim() == "CodeplugValidation"))
+                {
+                    var target = XDocument.Load(zip.GetEntry(component.Element("fileName").Value.Trim()).Open()).Descendants("target_check").Single();
+                    if ((string)target.Element("SerialNumber") != (string)Inventory["serialNumber"]
+                        || (string)target.Element("ModelNumber") != (string)Inventory["bpModelNumber"])
+                    {
+                        throw new InvalidDataException("package is not for this radio");
+                    }
+                }
                 foreach (var component in manifest.Descendants("component").Where(c => c.Element("fileType").Value.Trim() == "Codeplug"))
                 {
                     var fileName = component.Element("fileName").Value.Trim();
                     var codeplug = new MemoryStream();
                     zip.GetEntry(fileName).Open().CopyTo(codeplug);
-                    Files["LMRCodePlug"] = new KeyValuePair<string, byte[]>(fileName, codeplug.ToArray());
+                    HoldCodeplug(fileName, codeplug.ToArray());
                 }
             }
+        }
+
+        /// <summary>
+        /// Keeps the LMRCodePlug file; a .cmp file (3 header bytes, then length-prefixed strings:
+        /// model, serial, radio id, target version and the codeplug's own version) gives the
+        /// codeplug version that the inventory reports.
+        /// </summary>
+        public void HoldCodeplug(string fileName, byte[] content)
+        {
+            if (fileName.EndsWith(".cmp"))
+            {
+                var reader = new BinaryReader(new MemoryStream(content, 3, content.Length - 3));
+                for (int i = 0; i < 4; i++)
+                {
+                    reader.ReadString();
+                }
+                Inventory["bpCodeplugVersion"] = reader.ReadString();
+            }
+            Files["LMRCodePlug"] = new KeyValuePair<string, byte[]>(fileName, content);
         }
 
         /// <summary>

@@ -31,6 +31,7 @@ namespace Pritatro.Common.Communication.Tests
         private static byte[] Cmp(params byte[][] partitions)
         {
             var pba = new PbaObject();
+            pba.DenaliValidInfo.ModelNumber = "HK2062A";
             pba.DenaliValidInfo.SerialNumber = "482TNA0001";
             pba.CodeplugData.CPVersion = "R01.00";
             for (int i = 0; i < partitions.Length; i++)
@@ -96,6 +97,7 @@ namespace Pritatro.Common.Communication.Tests
             var pba = Read(manager);
             pba.CodeplugData.Partitions[0] = new byte[] { 9, 9 };
             pba.CodeplugData.Partitions[5] = Bytes;
+            pba.CodeplugData.CPVersion = "R02.00";
             pba.ValidationFields.Add(new ValidationField { PartitionID = 5, LengthInBits = 8, Content = new byte[] { 1 } });
             pba.ValidationFields.Add(new ValidationField { PartitionID = 6, BypassMissing = true, Content = new byte[] { 2 } });
 
@@ -113,6 +115,7 @@ namespace Pritatro.Common.Communication.Tests
             var back = Read(manager);
             Assert.Equal(new byte[] { 9, 9 }, back.CodeplugData.Partitions[0]);
             Assert.Equal(Bytes, back.CodeplugData.Partitions[5]);
+            Assert.Equal("R02.00", back.CodeplugData.CPVersion);
         }
 
         [Fact]
@@ -127,12 +130,24 @@ namespace Pritatro.Common.Communication.Tests
         }
 
         [Fact]
-        public void WriteDevice_WithoutSession_ThrowsWriteCodeplugFailed()
+        public void WriteDevice_WithoutSessionOrForAnotherRadio_ThrowsWriteCodeplugFailed()
         {
             var error = Assert.Throws<CommonException>(() => Manager().WriteDevice(new PbaObject(), 1, null, false));
 
             Assert.Equal(CommonErrorCode.WRITECODEPLUG_FAILED, error.ErrorCode);
             Assert.Equal("Unexpected HTTP response status code: 401", error.Message);
+
+            GiveCodeplug("CP482TNA0001.cmp", Cmp(Bytes));
+            var manager = Manager();
+            var pba = Read(manager);
+            pba.DenaliValidInfo.SerialNumber = "482TNA0002";
+
+            error = Assert.Throws<CommonException>(() => manager.WriteDevice(pba, 1, null, false));
+
+            Assert.Equal(CommonErrorCode.WRITECODEPLUG_FAILED, error.ErrorCode);
+            Assert.Equal("Unexpected HTTP response status code: 400", error.Message);
+            Assert.Empty(device.Packages);
+            Assert.Equal("CP482TNA0001.cmp", device.Files["LMRCodePlug"].Key);
         }
     }
 }
