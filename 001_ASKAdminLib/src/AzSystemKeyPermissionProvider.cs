@@ -284,7 +284,11 @@ namespace ASKAdminLib
             if (forceAccLevel != null)
             {
                 forceAccLevel.Name = rec.Name;
+                // The name is XML encoded for the stored record as on insert below, then restored.
+                string origName = rec.Name;
+                rec.Name = rec.Name.Replace("&", "&amp;").Replace("<", "&lt;");
                 forceAccLevel.Data = rec.ToXMLString();
+                rec.Name = origName;
                 forceAccLevel.LastModifiedDate = DateTime.UtcNow;
                 forceAccLevel.UpdateCheckSum();
                 accLevel = UpdateAccessLevel(forceAccLevel);

@@ -210,14 +210,19 @@ namespace ASKAdminLib.Tests
         }
 
         [Fact]
-        public void AddSaveAccessLevel_EscapesTheNameInTheStoredXml_AndRestoresTheRecord()
+        public void AddSaveAccessLevel_EscapesTheNameInTheStoredXml_OnInsertAndUpdate_AndRestoresTheRecord()
         {
-            AccessRecord rec = Record("R&D <1>", 5);
+            AccessRecord rec = Record("R&D <lab>", 5);
 
             AzAccessLevel level = provider.AddSaveAccessLevel(rec);
 
-            Assert.Equal("R&D <1>", rec.Name);
-            Assert.Equal("R&D <1>", ReadBack(provider.GetAccessLevel(level.ID)).Name);
+            Assert.Equal("R&D <lab>", rec.Name);
+            Assert.Equal("R&D <lab>", ReadBack(provider.GetAccessLevel(level.ID)).Name);
+
+            provider.AddSaveAccessLevel(rec);
+
+            Assert.Equal("R&D <lab>", rec.Name);
+            Assert.Equal("R&D <lab>", ReadBack(provider.GetAccessLevel(level.ID)).Name);
         }
 
         [Fact]
