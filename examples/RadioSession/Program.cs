@@ -50,7 +50,9 @@ namespace RadioSession
                 }
                 return 0;
             }
-            catch (CommonException e)
+            // A file that is no .cmp codeplug (InvalidDataException, EndOfStreamException) or cannot
+            // be read or written is reported as the radio's refusals are.
+            catch (Exception e) when (e is CommonException || e is InvalidDataException || e is IOException)
             {
                 Console.Error.WriteLine(e.Message);
                 return 1;
