@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows;
 using ASK.Core;
 using ASKAdminLib;
@@ -17,6 +18,9 @@ namespace ASKAdminTool
             // SecurityDocument's master keys and access levels start empty with the session; the
             // System Key Management page loads the access levels and keys when it opens.
             Global.m_persistentData = new PersistentData();
+            // The folder of the preferences file, which the System Key Management page and the
+            // Preferences dialog read and write.
+            Directory.CreateDirectory(Path.GetDirectoryName(SystemKeyManagementPage.m_PreferencesFile));
 
             Window mainWindow = new Window();
             mainWindow.Title = "Advanced System Key Administration";

@@ -110,5 +110,28 @@ namespace ASKAdminLib
                 wrapper.CloseButton();
             }
         }
+
+        private void Preferences_Click(object sender, RoutedEventArgs e)
+        {
+            Preferences preferences = new Preferences(sysKeyMgmtPage.m_strNewLanguage, sysKeyMgmtPage.m_strThemeSelection, sysKeyMgmtPage.m_bExportSetting);
+            preferences.Owner = Window.GetWindow(this);
+            preferences.Log += sysKeyMgmtPage.EventMessage_Log;
+            preferences.ShowDialog();
+            // The dialog has written the preferences file; its language applies from the next start.
+            sysKeyMgmtPage.m_strThemeSelection = preferences.m_strTheme;
+            sysKeyMgmtPage.m_bExportSetting = preferences.m_bExport;
+        }
+
+        private void HelpContents_Click(object sender, RoutedEventArgs e)
+        {
+            HelpUtility.DisplayCPSHelp(null);
+        }
+
+        private void HelpAbout_Click(object sender, RoutedEventArgs e)
+        {
+            HelpAboutASKAdminTool about = new HelpAboutASKAdminTool();
+            about.Owner = Window.GetWindow(this);
+            about.ShowDialog();
+        }
     }
 }

@@ -16,6 +16,8 @@ namespace ASKAdminLib
 
         private SystemKeyManagementPage parent;
 
+        private PageAccessLevelEditor accessLevelEditorPage;
+
         public EditSystemKey(SystemKeyManagementPage parent, AzUISystemKeyPermission rec)
         {
             InitializeComponent();
@@ -23,7 +25,9 @@ namespace ASKAdminLib
             this.rec = rec;
 
             // As after loading a master key, the access level can be changed only with the key's master loaded.
-            PageAccessLevelEditor accessLevelEditorPage = new PageAccessLevelEditor();
+            accessLevelEditorPage = new PageAccessLevelEditor(parent, SecurityDocument.GetAccessRecord(rec.DBOject.AzAccessLevel.Name));
+            // The range fields' log lines go to the screen's message list.
+            accessLevelEditorPage.AddHandler(Controls.UCRangeField.LogEvent, new RoutedEventHandler(parent.EventMessage_Log));
             accessLevelEditorPage.permissionsButtonsSection.IsEnabled = rec.IsMasterLoaded;
             accessLevelEditorPage.ExpCpgFunction.IsEnabled = rec.IsMasterLoaded;
             accessLevelEditorPage.permissionsCpgFieldsSection.IsEnabled = rec.IsMasterLoaded;
@@ -47,11 +51,16 @@ namespace ASKAdminLib
                 return;
             }
 
+            AccessRecord accessRecord = accessLevelEditorPage.GetAccessRecord();
+            if (accessRecord == null)
+            {
+                return;
+            }
+
             AzSystemKeyPermission sysKeyPerm = null;
             try
             {
-                sysKeyPerm = SecurityDocument.UpdateSystemKeyPermissionToDB(rec.DBOject, name, SecurityDocument.GetAccessRecord(rec.DBOject.AzAccessLevel.Name),
-                                                                            neverExpires, expDate);
+                sysKeyPerm = SecurityDocument.UpdateSystemKeyPermissionToDB(rec.DBOject, name, accessRecord, neverExpires, expDate);
             }
             catch (Exception ex)
             {

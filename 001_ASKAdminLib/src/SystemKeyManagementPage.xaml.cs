@@ -81,6 +81,8 @@ namespace ASKAdminLib
             mErrorDef = new ErrorDefinition(this);
             InitializeComponent();
             this.DataContext = this;
+            // The language chosen in Preferences applies from the next start.
+            SetAppCulture();
         }
         private void LoadSystemKeys()
         {

@@ -76,6 +76,23 @@ namespace ASKAdminLib.Tests
         }
 
         [Fact]
+        public void UpdateSystemKeyPermissionToDB_SavesTheEditedLevelWithItsRanges()
+        {
+            SecurityDocument.LoadAccessLevelsFromDB();
+            AccessRecord rec = ReadRecord("<Record><AccessName>1A2_0000_Access Level</AccessName><FieldCode>2</FieldCode></Record>");
+            AzSystemKeyPermission key = SecurityDocument.AddSystemKeyPermissionToDB("1A2_0000", 0x1A2, 0, rec, true, null, 0, "0000");
+
+            // The access-level editor hands back the key's record with the ranges of its checked fields.
+            AccessRecord edited = SecurityDocument.GetAccessRecord(rec.Name);
+            edited.FieldValueRanges.AddRange(LimitedRecord(rec.Name).FieldValueRanges);
+            SecurityDocument.UpdateSystemKeyPermissionToDB(key, "1A2_0000", edited, true, null);
+
+            AssertRanges(SecurityDocument.GetAccessRecord(rec.Name));
+            SecurityDocument.LoadAccessLevelsFromDB();
+            AssertRanges(SecurityDocument.GetAccessRecord(rec.Name));
+        }
+
+        [Fact]
         public void AccessFieldValueRange_NewRowIsValid_AndEveryChangeIsAnnounced()
         {
             AccessFieldValueRange range = new AccessFieldValueRange();

@@ -106,21 +106,14 @@ namespace ASK.Core
                 throw new Exception(Resources.Exported_System_Key_Already_In_Database);
             }
 
-            AzAccessLevel accessLevel = provider.AddSaveAccessLevel(rec);
-            // The saved level replaces its earlier copy, so the pages find the key's level in the list.
-            AzAccessLevel oldAccessLevel = accessLevelList.FirstOrDefault(p => p.ID == accessLevel.ID);
-            if (oldAccessLevel != null)
-            {
-                accessLevelList.Remove(oldAccessLevel);
-            }
-            accessLevelList.Add(accessLevel);
+            SaveAccessLevel(provider, rec);
 
             return provider.AddSystemKeyPermission(name, systemId, keyType, rec, neverExpires, expDate, source, serialNumber);
         }
 
         /// <summary>
-        /// Saves a key's new name, access level and expiry. A name that another key has is refused as
-        /// on adding.
+        /// Saves a key's new name, access level and expiry, the access level first. A name that another
+        /// key has is refused as on adding.
         /// </summary>
         public static AzSystemKeyPermission UpdateSystemKeyPermissionToDB(AzSystemKeyPermission sysKeyPermission, string name, AccessRecord rec, bool neverExpires, DateTime? expDate)
         {
@@ -129,6 +122,7 @@ namespace ASK.Core
             {
                 throw new Exception(Resources.Exported_System_Key_Already_In_Database);
             }
+            SaveAccessLevel(provider, rec);
             return provider.UpdateSystemKeyPermission(sysKeyPermission, name, rec, neverExpires, expDate);
         }
 
@@ -153,6 +147,22 @@ namespace ASK.Core
         public static bool IsAccessLevelInUseInDB(string name)
         {
             return AzSystemKeyPermissionProvider.GetInstance().IsAccessLevelAssigned(name);
+        }
+
+        #endregion
+
+        #region Private methods
+
+        private static void SaveAccessLevel(IAzSystemKeyPermissionProvider provider, AccessRecord rec)
+        {
+            AzAccessLevel accessLevel = provider.AddSaveAccessLevel(rec);
+            // The saved level replaces its earlier copy, so the pages find the key's level in the list.
+            AzAccessLevel oldAccessLevel = accessLevelList.FirstOrDefault(p => p.ID == accessLevel.ID);
+            if (oldAccessLevel != null)
+            {
+                accessLevelList.Remove(oldAccessLevel);
+            }
+            accessLevelList.Add(accessLevel);
         }
 
         #endregion
