@@ -24,10 +24,10 @@ namespace ASKAdminLib
             this.parent = parent;
             this.rec = rec;
 
-            // As after loading a master key, the access level can be changed only with the key's master loaded.
             accessLevelEditorPage = new PageAccessLevelEditor(parent, SecurityDocument.GetAccessRecord(rec.DBOject.AzAccessLevel.Name));
             // The range fields' log lines go to the screen's message list.
             accessLevelEditorPage.AddHandler(Controls.UCRangeField.LogEvent, new RoutedEventHandler(parent.EventMessage_Log));
+            // As after loading a master key, the access level can be changed only with the key's master loaded.
             accessLevelEditorPage.permissionsButtonsSection.IsEnabled = rec.IsMasterLoaded;
             accessLevelEditorPage.ExpCpgFunction.IsEnabled = rec.IsMasterLoaded;
             accessLevelEditorPage.permissionsCpgFieldsSection.IsEnabled = rec.IsMasterLoaded;
