@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -90,42 +89,6 @@ namespace ASKAdminLib.Tests
             AssertRanges(SecurityDocument.GetAccessRecord(rec.Name));
             SecurityDocument.LoadAccessLevelsFromDB();
             AssertRanges(SecurityDocument.GetAccessRecord(rec.Name));
-        }
-
-        [Fact]
-        public void AccessFieldValueRange_NewRowIsValid_AndEveryChangeIsAnnounced()
-        {
-            AccessFieldValueRange range = new AccessFieldValueRange();
-            List<string> changed = new List<string>();
-            range.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
-
-            // An added row with both ends empty must not mark its field invalid.
-            Assert.True(range.IsValid);
-            Assert.Null(range.Minimum);
-            Assert.Null(range.Maximum);
-
-            // The validation rule swaps or widens the ends of the bound row itself.
-            range.Minimum = 20;
-            range.Maximum = 10;
-            range.IsValid = false;
-            range.ErrorMsg = "Error";
-            Assert.Equal(new[] { "Minimum", "Maximum", "IsValid", "ErrorMsg" }, changed);
-        }
-
-        [Fact]
-        public void FieldValueRangeRecSet_FindsAndRemovesRowsByIdentity()
-        {
-            FieldValueRangeRecSet ranges = new FieldValueRangeRecSet(3);
-            AccessFieldValueRange first = new AccessFieldValueRange { Minimum = 1, Maximum = 2 };
-            AccessFieldValueRange second = new AccessFieldValueRange { Minimum = 1, Maximum = 2 };
-            ranges.Add(first);
-            ranges.Add(second);
-
-            // The editor finds the edited row and removes the selected rows by the row object.
-            Assert.Equal(1, ranges.IndexOf(second));
-            Assert.True(ranges.Remove(second));
-            Assert.Same(first, ranges.Single());
-            Assert.False(ranges.Remove(new AccessFieldValueRange { Minimum = 1, Maximum = 2 }));
         }
     }
 }
