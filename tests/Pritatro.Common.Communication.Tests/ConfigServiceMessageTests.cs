@@ -5,6 +5,10 @@ using Pritatro.Common.Communication;
 using Pritatro.Common.CustomException;
 using Xunit;
 
+// Mono's configuration system is not safe for threads on its first read of a section, which the
+// serializers make; the test classes therefore run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Pritatro.Common.Communication.Tests
 {
     public class ConfigServiceMessageTests : RadioTestBase
