@@ -26,7 +26,7 @@ namespace ASKAdminLib.Tests
             File.Delete("azman.db");
         }
 
-        private static AccessRecord Record(string name, int primaryKey)
+        internal static AccessRecord Record(string name, int primaryKey)
         {
             XmlDocument doc = new XmlDocument();
             XmlElement record = doc.CreateElement("Record");

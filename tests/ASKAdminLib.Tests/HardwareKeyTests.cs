@@ -68,15 +68,6 @@ namespace ASKAdminLib.Tests
             return ((HardwareKey)key).WriteiBtnKey(wrapper, ref passed, false, 1, OpenMode.BTN_NO_FUNCTION, rsAccess, out statusMsg);
         }
 
-        private static AccessRecord Level(string name, int primaryKey)
-        {
-            XmlDocument doc = new XmlDocument();
-            XmlElement record = doc.CreateElement("Record");
-            record.AppendChild(doc.CreateElement("AccessName")).InnerText = name;
-            record.AppendChild(doc.CreateElement("FieldCode")).InnerText = primaryKey.ToString();
-            return new AccessRecord(record, false);
-        }
-
         [Fact]
         public void InitButton_ThenRead_GivesExpiryVersionAndFamily()
         {
@@ -127,11 +118,11 @@ namespace ASKAdminLib.Tests
         {
             MultiBtnWrapper wrapper = Attach(Rom1963);
             new HardwareKey().InitButton(wrapper, 30, DateTime.Today.AddDays(30));
-            AccessLevelDataRecordSet systemWide = new AccessLevelDataRecordSet { Level("R&D <limited>", 5) };
+            AccessLevelDataRecordSet systemWide = new AccessLevelDataRecordSet { AzSystemKeyPermissionProviderTests.Record("R&D <limited>", 5) };
 
             bool written = Write(wrapper, systemWide, out StatusMsg statusMsg,
-                new KeyDataRecord { SystemID = 0x1A2, KeyType = 0, AccessLevel = Level("R&D <limited>", 7) },
-                new KeyDataRecord { SystemID = 0x3F, KeyType = 1, AccessLevel = Level("Unlimited", (int)AccessLevelNames.UNLIMITED) },
+                new KeyDataRecord { SystemID = 0x1A2, KeyType = 0, AccessLevel = AzSystemKeyPermissionProviderTests.Record("R&D <limited>", 7) },
+                new KeyDataRecord { SystemID = 0x3F, KeyType = 1, AccessLevel = AzSystemKeyPermissionProviderTests.Record("Unlimited", (int)AccessLevelNames.UNLIMITED) },
                 new KeyDataRecord { SystemID = 0x40, KeyType = 2 });
 
             Assert.True(written);

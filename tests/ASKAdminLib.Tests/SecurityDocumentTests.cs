@@ -23,15 +23,6 @@ namespace ASKAdminLib.Tests
             File.Delete("azman.db");
         }
 
-        private static AccessRecord Record(string name, int primaryKey)
-        {
-            XmlDocument doc = new XmlDocument();
-            XmlElement record = doc.CreateElement("Record");
-            record.AppendChild(doc.CreateElement("AccessName")).InnerText = name;
-            record.AppendChild(doc.CreateElement("FieldCode")).InnerText = primaryKey.ToString();
-            return new AccessRecord(record, false);
-        }
-
         [Fact]
         public void LoadAccessLevelsFromDB_AddsTheUnlimitedLevelsOnce()
         {
@@ -63,7 +54,7 @@ namespace ASKAdminLib.Tests
             SecurityDocument.LoadAccessLevelsFromDB();
 
             AzSystemKeyPermission added = SecurityDocument.AddSystemKeyPermissionToDB("1A2_0000", 0x1A2, 1,
-                Record("1A2_0000_Access Level", 5), false, new DateTime(2030, 1, 2), 0, "0000");
+                AzSystemKeyPermissionProviderTests.Record("1A2_0000_Access Level", 5), false, new DateTime(2030, 1, 2), 0, "0000");
 
             AzAccessLevel level = SecurityDocument.AccessLevelList.Single(p => p.ID == added.AccessLevel_ID);
             Assert.Equal("1A2_0000_Access Level", level.Name);
@@ -81,7 +72,7 @@ namespace ASKAdminLib.Tests
             SecurityDocument.AddSystemKeyPermissionToDB("LSWK_1A2", 0x1A2, 0, unlimited, true, null, 1);
 
             Exception ex = Assert.Throws<Exception>(() =>
-                SecurityDocument.AddSystemKeyPermissionToDB("lswk_1a2", 0x1A2, 0, Record("Other level", 5), true, null, 1));
+                SecurityDocument.AddSystemKeyPermissionToDB("lswk_1a2", 0x1A2, 0, AzSystemKeyPermissionProviderTests.Record("Other level", 5), true, null, 1));
 
             Assert.Equal(Resources.Exported_System_Key_Already_In_Database, ex.Message);
             Assert.Single(provider.GetSystemKeyPermissions());
@@ -111,7 +102,7 @@ namespace ASKAdminLib.Tests
         {
             SecurityDocument.LoadAccessLevelsFromDB();
             AzSystemKeyPermission added = SecurityDocument.AddSystemKeyPermissionToDB("1A2_0000", 0x1A2, 0,
-                Record("1A2_0000_Access Level", 5), true, null, 0);
+                AzSystemKeyPermissionProviderTests.Record("1A2_0000_Access Level", 5), true, null, 0);
 
             SecurityDocument.DeleteSystemKeyPermissionToDB(added.ID);
 
