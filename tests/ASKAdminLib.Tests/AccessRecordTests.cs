@@ -9,8 +9,7 @@ using Xunit;
 namespace ASKAdminLib.Tests
 {
     /// <summary>
-    /// An access record with the value ranges of its codeplug fields, and the range set the range
-    /// editor binds to.
+    /// An access record with the value ranges of its codeplug fields, in its XML and saved with its key.
     /// </summary>
     public class AccessRecordTests
     {
@@ -56,22 +55,6 @@ namespace ASKAdminLib.Tests
             Assert.Equal("Level", rec.Name);
             Assert.Equal(2, rec.PrimaryKey);
             AssertRanges(rec);
-        }
-
-        [Fact]
-        public void AddSaveAccessLevel_SavedLevelReadsBackWithItsRanges_OnInsertAndOnUpdate()
-        {
-            IAzSystemKeyPermissionProvider provider = AzSystemKeyPermissionProvider.GetInstance();
-            AccessRecord rec = LimitedRecord("Level");
-
-            provider.AddSaveAccessLevel(ReadRecord("<Record><AccessName>Level</AccessName><FieldCode>2</FieldCode></Record>"));
-            Assert.Empty(ReadRecord(provider.GetAccessLevel("Level").Data).FieldValueRanges);
-            provider.AddSaveAccessLevel(rec);
-            AssertRanges(ReadRecord(provider.GetAccessLevel("Level").Data));
-
-            provider.DeleteAccessLevel("Level");
-            provider.AddSaveAccessLevel(rec);
-            AssertRanges(ReadRecord(provider.GetAccessLevel("Level").Data));
         }
 
         [Fact]

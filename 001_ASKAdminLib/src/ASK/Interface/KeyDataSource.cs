@@ -6,7 +6,6 @@ namespace ASK.Interface
     public enum KeyDataSource
     {
         IBUTTON_IMPORT = 0,
-        LEGACY_FILE_IMPORT = 1,
         FILE_IMPORT = 2
     }
 }
