@@ -29,9 +29,9 @@ namespace ASKAdminLib
 
         /// <summary>
         /// Opens the one attached device and reads its key without a password; null when not exactly
-        /// one device is attached.
+        /// one device is attached, or, with bReportReadFailure, when the key can't be read (reported).
         /// </summary>
-        private HardwareKey ReadAttachedKey(ref MultiBtnWrapper wrapper)
+        private HardwareKey ReadAttachedKey(ref MultiBtnWrapper wrapper, bool bReportReadFailure)
         {
             HardwareKey hKey = null;
             StatusMsg statusMsg = null;
@@ -42,7 +42,11 @@ namespace ASKAdminLib
                 return null;
             }
             ((IBtnWrapperBase)wrapper).OpenNonMotoBtn(255);
-            sysKeyMgmtPage.AdvSysKeyManager.LoadKey(wrapper, Global.m_persistentData.SystemWideACLRecSet, false, out hKey, out statusMsg, true, false);
+            if (!sysKeyMgmtPage.AdvSysKeyManager.LoadKey(wrapper, Global.m_persistentData.SystemWideACLRecSet, false, out hKey, out statusMsg, true, false) && bReportReadFailure)
+            {
+                sysKeyMgmtPage.readFailed(statusMsg.RetCode);
+                return null;
+            }
             return hKey;
         }
 
@@ -59,7 +63,7 @@ namespace ASKAdminLib
             MultiBtnWrapper wrapper = new MultiBtnWrapper();
             try
             {
-                HardwareKey hKey = ReadAttachedKey(ref wrapper);
+                HardwareKey hKey = ReadAttachedKey(ref wrapper, false);
                 if (hKey != null)
                 {
                     bool bOpen = false;
@@ -87,7 +91,7 @@ namespace ASKAdminLib
             MultiBtnWrapper wrapper = new MultiBtnWrapper();
             try
             {
-                HardwareKey hKey = ReadAttachedKey(ref wrapper);
+                HardwareKey hKey = ReadAttachedKey(ref wrapper, true);
                 if (hKey != null)
                 {
                     string serialNumber = wrapper.GetROMSerialNumString();
@@ -118,6 +122,8 @@ namespace ASKAdminLib
             preferences.Log += sysKeyMgmtPage.EventMessage_Log;
             preferences.ShowDialog();
             // The dialog has written the preferences file; its language applies from the next start.
+            // It is kept as the dialog names it, which the dialog's constructor takes as it takes a code.
+            sysKeyMgmtPage.m_strNewLanguage = preferences.m_strLangSelection;
             sysKeyMgmtPage.m_strThemeSelection = preferences.m_strTheme;
             sysKeyMgmtPage.m_bExportSetting = preferences.m_bExport;
         }

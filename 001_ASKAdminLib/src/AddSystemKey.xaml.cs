@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -116,7 +117,7 @@ namespace ASKAdminLib
                 system.SetAttribute("Name", name);
                 system.SetAttribute("ID", Convert.ToInt32(txtBoxSysKeyID.Text, 16).ToString());
                 system.SetAttribute("Type", keyType.ToString());
-                system.SetAttribute("ExpirationDate", dpExpirationDate.SelectedDate.Value.ToString());
+                system.SetAttribute("ExpirationDate", dpExpirationDate.SelectedDate.Value.ToString("s", CultureInfo.InvariantCulture));
                 system.SetAttribute("GUID", Guid.NewGuid().ToString());
                 XmlDocument recordDoc = new XmlDocument();
                 recordDoc.LoadXml(accessRecord.ToXMLString());

@@ -320,7 +320,7 @@ namespace ASKAdminLib.Tests
 
         #region Member grants
 
-        private AzMemberSystemKeyPermission Grant(string userName, AzSystemKeyPermission perm)
+        internal static AzMemberSystemKeyPermission Grant(string userName, AzSystemKeyPermission perm)
         {
             using (AzmanContext context = new AzmanContext())
             {

@@ -2,7 +2,6 @@ using System;
 using System.Data.Entity.Core;
 using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
-using System.Reflection;
 using Pritatro.CommonCPS.ResourceRepository;
 using Xunit;
 
@@ -13,23 +12,9 @@ namespace ASKAdminLib.Tests
     /// </summary>
     public class SqlErrorDefinitionTests
     {
-        /// <summary>
-        /// A SqlException carrying the given error numbers, made through the library's internal
-        /// factory as the SQL client makes it.
-        /// </summary>
         private static SqlException SqlError(params int[] numbers)
         {
-            const BindingFlags internals = BindingFlags.NonPublic | BindingFlags.Instance;
-            SqlErrorCollection errors = (SqlErrorCollection)Activator.CreateInstance(typeof(SqlErrorCollection), true);
-            foreach (int number in numbers)
-            {
-                object error = typeof(SqlError).GetConstructor(internals, null,
-                    new[] { typeof(int), typeof(byte), typeof(byte), typeof(string), typeof(string), typeof(string), typeof(int), typeof(Exception) }, null)
-                    .Invoke(new object[] { number, (byte)0, (byte)16, "server", "error " + number, "", 0, null });
-                typeof(SqlErrorCollection).GetMethod("Add", internals).Invoke(errors, new[] { error });
-            }
-            return (SqlException)typeof(SqlException).GetMethod("CreateException", BindingFlags.NonPublic | BindingFlags.Static, null,
-                new[] { typeof(SqlErrorCollection), typeof(string) }, null).Invoke(null, new object[] { errors, "" });
+            return SqlServerStandIn.SqlServerErrors.Create("error", numbers);
         }
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace ASKAdminLib.Tests
         }
 
         [Fact]
-        public void ReadiBtnKey_RefusesUnsupportedFamilyCorruptedFilesAndNewerLayout()
+        public void ReadiBtnKey_RefusesUnsupportedFamilyCorruptedOrMissingFilesAndNewerLayout()
         {
             MultiBtnWrapper other = Attach("0100000000000100");
             Read(other, false, null, out bool read, out StatusMsg statusMsg);
@@ -101,7 +101,16 @@ namespace ASKAdminLib.Tests
 
             MultiBtnWrapper wrapper = Attach(Rom1963);
             new HardwareKey().InitButton(wrapper, 30, DateTime.Today.AddDays(30));
-            File.WriteAllText(ButtonFile(Rom1963, "DATA.0"), "<Data><Key SystemID=\"x\"");
+            // The second key garbled: the one read before it is not kept.
+            File.WriteAllText(ButtonFile(Rom1963, "DATA.0"), "<Data><Key SystemID=\"10\" KeyType=\"0\"/><Key SystemID=\"x\" KeyType=\"0\"/></Data>");
+            HardwareKey corrupted = Read(wrapper, false, null, out read, out statusMsg);
+            Assert.False(read);
+            Assert.Equal(0xE0008009u, statusMsg.RetCode);
+            Assert.Empty(corrupted.KeyDataList);
+
+            // A layout-6 key without its MASK file.
+            new HardwareKey().InitButton(wrapper, 30, DateTime.Today.AddDays(30));
+            File.Delete(ButtonFile(Rom1963, "MASK.0"));
             Read(wrapper, false, null, out read, out statusMsg);
             Assert.False(read);
             Assert.Equal(0xE0008009u, statusMsg.RetCode);
@@ -230,7 +239,7 @@ namespace ASKAdminLib.Tests
         }
 
         [Fact]
-        public void HighWaterMarkValidation_RefusesAClockSetBack()
+        public void HighWaterMarkValidation_RefusesAClockSetBack_WhichWritesDoNotHide()
         {
             MultiBtnWrapper wrapper = Attach(Rom1963);
             new HardwareKey().InitButton(wrapper, 30, DateTime.Today.AddDays(30));
@@ -245,6 +254,12 @@ namespace ASKAdminLib.Tests
             key = Read(wrapper, false, null, out read, out statusMsg);
 
             Assert.True(read);
+            Assert.False(key.HighWaterMarkValidation(key.LastDateProgrammed));
+
+            // Writes by Set Password and by the layout refresh keep the mark ahead of the clock.
+            key.UpdatePassword(wrapper, "A1B2C3");
+            Assert.True(Write(wrapper, null, out statusMsg, new KeyDataRecord { SystemID = 1, KeyType = 0 }));
+            key = Read(wrapper, false, null, out read, out statusMsg);
             Assert.False(key.HighWaterMarkValidation(key.LastDateProgrammed));
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Data.Entity.Infrastructure;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -80,6 +81,25 @@ namespace ASKAdminLib.Tests
         }
 
         [Fact]
+        public void AddSystemKeyPermissionToDB_ALimitedLevelThatAStoredKeyUses_IsRefused()
+        {
+            SecurityDocument.LoadAccessLevelsFromDB();
+            // Imported from a button, then renamed; the same button imported again.
+            AzSystemKeyPermission imported = SecurityDocument.AddSystemKeyPermissionToDB("1A2_0000", 0x1A2, 0,
+                AzSystemKeyPermissionProviderTests.Record("1A2_0000_Access Level", 5), true, null, 0);
+            SecurityDocument.UpdateSystemKeyPermissionToDB(imported, "Renamed", SecurityDocument.GetAccessRecord("1A2_0000_Access Level"), true, null);
+
+            Exception ex = Assert.Throws<Exception>(() => SecurityDocument.AddSystemKeyPermissionToDB("1A2_0000", 0x1A2, 0,
+                AzSystemKeyPermissionProviderTests.Record("1A2_0000_Access Level", 6), true, null, 0));
+
+            Assert.Equal(Resources.Exported_System_Key_Already_In_Database, ex.Message);
+            Assert.Single(provider.GetSystemKeyPermissions());
+            SecurityDocument.DeleteSystemKeyPermissionToDB(imported.ID);
+            Assert.Empty(provider.GetSystemKeyPermissions());
+            Assert.Null(provider.GetAccessLevel("1A2_0000_Access Level"));
+        }
+
+        [Fact]
         public void UpdateSystemKeyPermissionToDB_SavesNameAndExpiry_RefusesAnotherKeysName()
         {
             SecurityDocument.LoadAccessLevelsFromDB();
@@ -109,6 +129,19 @@ namespace ASKAdminLib.Tests
             Assert.Empty(SecurityDocument.LoadSystemKeyPermissionsFromDB());
             Assert.DoesNotContain(SecurityDocument.AccessLevelList, p => p.Name == "1A2_0000_Access Level");
             Assert.Equal(2, SecurityDocument.AccessLevelList.Count);
+        }
+
+        [Fact]
+        public void DeleteSystemKeyPermissionToDB_AKeyGrantedToAMember_IsRecordInUse()
+        {
+            SecurityDocument.LoadAccessLevelsFromDB();
+            AzSystemKeyPermission granted = SecurityDocument.AddSystemKeyPermissionToDB("Granted", 0x1A2, 0,
+                SecurityDocument.GetAccessRecord(Resources.Unlimited_Access_ID), true, null, 0);
+            AzSystemKeyPermissionProviderTests.Grant("alice", granted);
+
+            DbUpdateException ex = Assert.Throws<DbUpdateException>(() => SecurityDocument.DeleteSystemKeyPermissionToDB(granted.ID));
+
+            Assert.True(SqlErrorDefinition.IsRecordInUse(ex));
         }
 
         [Fact]

@@ -153,7 +153,8 @@ namespace SqlServerStandIn
 
     /// <summary>
     /// Keeps EF's own connections out of ambient transactions and sends the statements that EF runs
-    /// under one to the connection SqlServerTransactions keeps for it.
+    /// under one to the connection SqlServerTransactions keeps for it; a constraint error comes back
+    /// as SQL Server's.
     /// </summary>
     internal sealed class SqlServerTransactionInterceptor : IDbConnectionInterceptor, IDbCommandInterceptor
     {
@@ -177,6 +178,16 @@ namespace SqlServerStandIn
             Redirect(command);
         }
 
+        public void NonQueryExecuted(DbCommand command, DbCommandInterceptionContext<int> interceptionContext)
+        {
+            SqlServerErrors.Translate(interceptionContext);
+        }
+
+        public void ReaderExecuted(DbCommand command, DbCommandInterceptionContext<DbDataReader> interceptionContext)
+        {
+            SqlServerErrors.Translate(interceptionContext);
+        }
+
         private static void Redirect(DbCommand command)
         {
             SQLiteConnection shared = SqlServerTransactions.Enter(command.Connection.ConnectionString, command.CommandText);
@@ -189,8 +200,6 @@ namespace SqlServerStandIn
 
         #region Nothing to do
 
-        public void NonQueryExecuted(DbCommand command, DbCommandInterceptionContext<int> interceptionContext) { }
-        public void ReaderExecuted(DbCommand command, DbCommandInterceptionContext<DbDataReader> interceptionContext) { }
         public void ScalarExecuted(DbCommand command, DbCommandInterceptionContext<object> interceptionContext) { }
         public void BeganTransaction(DbConnection connection, BeginTransactionInterceptionContext interceptionContext) { }
         public void BeginningTransaction(DbConnection connection, BeginTransactionInterceptionContext interceptionContext) { }

@@ -90,10 +90,11 @@ namespace ASK.Core
 
         /// <summary>
         /// Reads the key on the selected button. Fails with a RetCode for an unsupported family,
-        /// unreadable files (corrupted), a newer layout, an expired key (not for masters, nor for
-        /// DS1963 keys below version 5, whose IDs do not expire), and, when bValidatePassword is set
-        /// and the key has a password, an aborted prompt or a wrong password. The properties hold
-        /// what was read even when it fails for expiry. bASKCalling is taken as the callers pass it.
+        /// unreadable or missing files (corrupted, leaving no records), a newer layout, an expired
+        /// key (not for masters, nor for DS1963 keys below version 5, whose IDs do not expire), and,
+        /// when bValidatePassword is set and the key has a password, an aborted prompt or a wrong
+        /// password. The properties hold what was read even when it fails for expiry. bASKCalling is
+        /// taken as the callers pass it.
         /// </summary>
         public bool ReadiBtnKey(MultiBtnWrapper btnWrapper, bool bOpen, bool bValidatePassword, AccessLevelDataRecordSet rsAccess,
                                 ref bool isUpgradeNeeded, ref bool isPasswordValid, out StatusMsg statusMsg, bool bASKCalling, bool bAddAccessLevel)
@@ -112,6 +113,7 @@ namespace ASK.Core
             }
             catch (Exception)
             {
+                KeyDataList.Clear();
                 statusMsg = new StatusMsg(AskStatusType.DeviceError, Resources.Device_Corrupted, RC_CORRUPTED);
                 return false;
             }
@@ -280,14 +282,16 @@ namespace ASK.Core
         }
 
         /// <summary>
-        /// Writes the MASK file: password, expiry and now as the high-water mark.
+        /// Writes the MASK file: password, expiry and as the high-water mark the later of now and the
+        /// mark read from the key, so that a clock set back does not lower it.
         /// </summary>
         public void WriteMASKToIBtn(MultiBtnWrapper btnWrapper, string pswd, ExpirationType expirationType, short days, int nReserved, ref bool bOpen)
         {
             if (bOpen)
                 bOpen = btnWrapper.OpenNonMotoBtn(ANY_FAMILY);
             ExpirationType = expirationType;
-            LastDateProgrammed = DateTime.Now;
+            if (LastDateProgrammed < DateTime.Now)
+                LastDateProgrammed = DateTime.Now;
             btnWrapper.WriteFile(MASK_FILE, "Password=" + pswd + "\n" +
                                             "ExpirationType=" + expirationType + "\n" +
                                             "Days=" + days.ToString(CultureInfo.InvariantCulture) + "\n" +
@@ -337,7 +341,8 @@ namespace ASK.Core
             IsAdvancedSystemKey = bool.Parse(header["AdvancedSystemKey"]);
             ExpirationDate = DateTime.ParseExact(header["ExpirationDate"], DATE_FORMAT, CultureInfo.InvariantCulture);
             IsPasswordUpgradeNeeded = Version < CURRENT_LAYOUT_VERSION;
-            if (btnWrapper.DoesFileExist(MASK_FILE))
+            // Layouts 5 and later hold the MASK file: without it the key is taken as corrupted.
+            if (Version >= 5 || btnWrapper.DoesFileExist(MASK_FILE))
             {
                 Dictionary<string, string> mask = ReadValues(btnWrapper, MASK_FILE);
                 ExpirationType = (ExpirationType)Enum.Parse(typeof(ExpirationType), mask["ExpirationType"]);

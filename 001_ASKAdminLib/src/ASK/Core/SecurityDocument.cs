@@ -95,13 +95,14 @@ namespace ASK.Core
         }
 
         /// <summary>
-        /// Saves the key's access level, then the key. A key name already in the database is refused
-        /// with the message Exported_System_Key_Already_In_Database.
+        /// Saves the key's access level, then the key. A key name already in the database, or a limited
+        /// access level whose name a stored key uses, is refused with the message
+        /// Exported_System_Key_Already_In_Database.
         /// </summary>
         public static AzSystemKeyPermission AddSystemKeyPermissionToDB(string name, int systemId, int keyType, AccessRecord rec, bool neverExpires, DateTime? expDate, int source, string serialNumber = null)
         {
             IAzSystemKeyPermissionProvider provider = AzSystemKeyPermissionProvider.GetInstance();
-            if (provider.GetSystemKeyPermissions(name).Count > 0)
+            if (provider.GetSystemKeyPermissions(name).Count > 0 || (rec.GetKeyAccessLevelType() == KeyAccessLevelType.kLimited && provider.IsAccessLevelAssigned(rec.Name)))
             {
                 throw new Exception(Resources.Exported_System_Key_Already_In_Database);
             }
