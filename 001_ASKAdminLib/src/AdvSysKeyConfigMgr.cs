@@ -244,6 +244,7 @@ namespace ASKAdminLib
             {
                 message = Resources.ID_FormatDeviceFailed;
                 opSuccessful = false;
+                myWrapper.CloseButton();
             }
             return opSuccessful;
         }
@@ -587,9 +588,8 @@ namespace ASKAdminLib
         public void EraseData(ref MultiBtnWrapper btnWrapper)
         {
             string btnFile = string.Empty;
-            // Files are deleted in the same order as in FormatIbtnOperation. Any error is
-            // swallowed, so the first failed deletion leaves the remaining files in place and the
-            // caller is not told.
+            // Files are deleted in the same order as in FormatIbtnOperation. A failed deletion
+            // is passed on to the caller.
             try
             {
                 btnFile = "KEYS.0";
@@ -607,6 +607,7 @@ namespace ASKAdminLib
             }
             catch
             {
+                throw;
             }
         }
 

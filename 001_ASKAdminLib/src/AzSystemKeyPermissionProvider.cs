@@ -165,6 +165,7 @@ namespace ASKAdminLib
                 sysKeyPermission.AccessLevel_ID = accessLevel.ID;
                 sysKeyPermission.NeverExpires = neverExpires;
                 sysKeyPermission.ExpirationDate = neverExpires ? null : expDate;
+                sysKeyPermission.LastModifiedDate = DateTime.UtcNow;
                 // Recomputed after the edits above so the stored checksum matches the new values.
                 sysKeyPermission.UpdateCheckSum();
 
@@ -566,12 +567,14 @@ namespace ASKAdminLib
                     // Assumes the member link has a key loaded; the access level ID is read before
                     // anything is removed.
                     Guid? azAccLvlId = memKeyPermission.AzSystemKeyPermission.AccessLevel_ID;
+                    string accessLevelName = memKeyPermission.AzSystemKeyPermission.AzAccessLevel?.Name;
                     bool shouldRemAccessLevel = false;
 
                     List<AzSystemKeyPermission> sysKeyPermissionCount = repository.SystemKeyPermissions.GetAll(p => p.AccessLevel_ID == azAccLvlId, x => x.ID, SortOrder.Descending).ToList<AzSystemKeyPermission>();
-                    // The access level is removed only when exactly one key uses it, which is the
-                    // key being deleted here.
-                    if ((sysKeyPermissionCount != null) && (sysKeyPermissionCount.Count == 1))
+                    // A limited access level is removed only when exactly one key uses it, which is the
+                    // key being deleted here; the shared unlimited levels are kept.
+                    if ((sysKeyPermissionCount != null) && (sysKeyPermissionCount.Count == 1)
+                        && (accessLevelName != Resources.Unlimited_Access_ID) && (accessLevelName != Resources.Unlimited_Access_Without_Write_Protect_ID))
                     {
                         shouldRemAccessLevel = true;
                     }

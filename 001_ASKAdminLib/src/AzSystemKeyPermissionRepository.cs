@@ -88,8 +88,8 @@ namespace ASKAdminLib
         /// <param name="dbOperation"></param>
         public AzSystemKeyPermissionRepository(DBOperation dbOperation = DBOperation.ReadWrite)
         {
-            // ReadOnly reads uncommitted data; ReadWrite uses read committed. Both start a new
-            // transaction apart from any caller's.
+            // ReadOnly reads uncommitted data; ReadWrite uses read committed and ReadWriteSerializable
+            // serializable. Each starts a new transaction apart from any caller's.
             switch (dbOperation)
             {
                 case DBOperation.ReadOnly:
@@ -103,8 +103,9 @@ namespace ASKAdminLib
                         new System.Transactions.TransactionOptions { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted });
                     break;
                 case DBOperation.ReadWriteSerializable:
-                    // No scope is created here, so work runs without a transaction scope of its
-                    // own.
+                    this.transactionScope = new System.Transactions.TransactionScope(
+                        System.Transactions.TransactionScopeOption.RequiresNew,
+                        new System.Transactions.TransactionOptions { IsolationLevel = System.Transactions.IsolationLevel.Serializable });
                     break;
             }
 

@@ -36,16 +36,24 @@ namespace ASKAdminLib
                 {
                     // If not enabled, convert the image to grayscale, and set the opacity.
                     // Store the original image for future use.
-                    BitmapImage original = new BitmapImage(new Uri(image.Source.ToString()));
-                    // Gray32Float drops the alpha channel, so the original bitmap is kept as the
-                    // opacity mask to preserve transparent areas.
-                    image.Source = new FormatConvertedBitmap(original, PixelFormats.Gray32Float, null, 0);
-                    image.OpacityMask = new ImageBrush(original);
+                    if (image.Source != null)
+                    {
+                        BitmapImage original = new BitmapImage(new Uri(image.Source.ToString()));
+                        // Gray32Float drops the alpha channel, so the original bitmap is kept as the
+                        // opacity mask to preserve transparent areas.
+                        image.Source = new FormatConvertedBitmap(original, PixelFormats.Gray32Float, null, 0);
+                        image.OpacityMask = new ImageBrush(original);
+                    }
                 }
                 else
                 {
-                    // If enabled, use original image and clear out the opacity mask.
-                    image.Source = ((FormatConvertedBitmap)image.Source).Source;
+                    // If enabled, use original image and clear out the opacity mask; a source set
+                    // while disabled is kept as it is.
+                    FormatConvertedBitmap greyScale = image.Source as FormatConvertedBitmap;
+                    if (greyScale != null)
+                    {
+                        image.Source = greyScale.Source;
+                    }
                     image.OpacityMask = null;
                 }
             }

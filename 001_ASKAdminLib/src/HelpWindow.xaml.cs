@@ -104,6 +104,7 @@ namespace ASKAdminLib
         {
             // Dispose of the html documnet to be on the safe side.
             isClosed = true;
+            IsWindowBeingDisplayed = false;
             MainHelpBrowser.Dispose();
         }
 

@@ -108,9 +108,8 @@ namespace ASKAdminLib
             this.AddLanguageSelectionStrings();
             this.InitializeLanguageSelection();
             this.AddThemeSelectionStrings();
-            // The theme is reset to the default key here, so the selection starts on Silver
-            // whatever theme was passed in.
-            this.m_strTheme = "Silver";
+            // The selection starts on the theme passed in.
+            this.m_strTheme = strTheme;
             this.InitializeThemeSelection();
             // This must be set before InitializeExportSelection, which copies it into the check
             // box.

@@ -160,6 +160,9 @@ namespace ASKAdminLib
 			} 
 			catch 
 			{ 
+				// A key whose password can't be read is taken as having one, so the old password
+				// is still asked for.
+				bPasswordExist = true;
 				MessageBox.Show(CpsResources.Password_Update_Error, 
 								CpsResources.Password_Update_Warning, 
 								MessageBoxButton.OK, 
@@ -333,6 +336,7 @@ namespace ASKAdminLib
 							} 
 							catch 
 							{ 
+								bValidate = false;
 								MessageBox.Show(CpsResources.Password_Update_Error, 
 												CpsResources.Password_Update_Warning, 
 												MessageBoxButton.OK, 
@@ -380,6 +384,7 @@ namespace ASKAdminLib
                             }
                             catch 
                             {
+                                bValidate = false;
                                 MessageBox.Show(CpsResources.Password_Update_Error, 
 												CpsResources.Password_Update_Warning, 
 												MessageBoxButton.OK, 

@@ -146,10 +146,10 @@ namespace ASKAdminLib
             // Any WMI or conversion failure is swallowed so that sorting still goes ahead.
             try
             {
-                ManagementObjectSearcher searcher = new
-                ManagementObjectSearcher("Select * From Win32_ComputerSystem");
-
-                foreach (ManagementObject mObject in searcher.Get())
+                using (ManagementObjectSearcher searcher = new
+                ManagementObjectSearcher("Select * From Win32_ComputerSystem"))
+                using (ManagementObjectCollection mObjects = searcher.Get())
+                foreach (ManagementObject mObject in mObjects)
                 {
                     // TotalPhysicalMemory is in bytes, and dividing by 1,073,741,824 gives GiB, so
                     // 2,147,483,648 bytes gives 2.0, which is not below 2. Only machines under 2
@@ -207,10 +207,11 @@ namespace ASKAdminLib
             // Keys are deleted one at a time, so a failure on one key does not stop the rest.
             foreach (AzUISystemKeyPermission obj in selectedItemsList)
             {
-                bool deleteFailed = false;
+                bool deleteFailed = true;
                 try
                 {
                     SecurityDocument.DeleteSystemKeyPermissionToDB(obj.DBOject.ID);
+                    deleteFailed = false;
                 }
                 catch (DbUpdateException keyProblem)
                 {
@@ -228,8 +229,7 @@ namespace ASKAdminLib
                 }
                 finally
                 {
-                    // The key leaves the parent's list only when its database delete raised no
-                    // DbUpdateException.
+                    // The key leaves the parent's list only when its database delete succeeded.
                     if (!deleteFailed && parent.SystemKeyPermisionList != null)
                     {
                         parent.SystemKeyPermisionList.Remove(obj);

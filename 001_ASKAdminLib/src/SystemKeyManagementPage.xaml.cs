@@ -563,7 +563,7 @@ namespace ASKAdminLib
                             {
                                 message = string.Format(AppResources.View_Parameters_Not_Formatted_ID, family, serial);
                             }
-                            else if (family.Contains("1963") && version.CompareTo("5") < 0)
+                            else if (family.Contains("1963") && int.Parse(version) < 5)
                             {
                                 message = string.Format(AppResources.View_Parameters_Legacy_1963_Keys, serial);
                             }
@@ -671,9 +671,9 @@ namespace ASKAdminLib
                     else if (rom[0] == 0x18) { family = "DS1963"; }
                     else if (rom[0] == 0x0c) { family = "DS1996"; }
 
-                    // Load the key
+                    // Load the key; an unformatted device still has its parameters shown.
                     Mouse.OverrideCursor = null;
-                    AdvSysKeyManager.LoadKey(wrapper, RsAccess, false, out tempHKey, out statusMsg, bASKCalling, false);
+                    bReadTheKey = AdvSysKeyManager.LoadKey(wrapper, RsAccess, false, out tempHKey, out statusMsg, bASKCalling, false) || !tempHKey.IsFormated(wrapper, ref bReturn);
                     Mouse.OverrideCursor = Cursors.Wait;
 
                     // "MasterKey" is added before the other pairs. ViewiButton_Click checks it
@@ -733,6 +733,11 @@ namespace ASKAdminLib
                         if(goodLockStatus == false)
                         {
                             ClearKeyListOfConnectedDevice();
+                            // As on a read, the device data is erased and the violation reported,
+                            // and no parameters are shown.
+                            AdvSysKeyManager.EraseData(ref wrapper);
+                            AddMessageToMessageBox(OpResult.Error, AppResources.HighWaterMark_Security_Violation);
+                            parameterList.Clear();
                         }
                     }
                     else
@@ -747,6 +752,8 @@ namespace ASKAdminLib
             catch
             {
                 AddMessageToMessageBox(OpResult.Error, AppResources.Error_Accessing_Attached_iButton);
+                // Parameters added before the failure are not shown.
+                parameterList.Clear();
             }
             finally
             {

@@ -316,6 +316,20 @@ namespace ASKAdminLib.Tests
             Assert.Equal(string.Format(Resources.Access_Record_Not_Found, "Missing"), byName.Message);
         }
 
+        [Fact]
+        public void Repository_Serializable_RollsBackWorkNotCommitted()
+        {
+            using (AzSystemKeyPermissionRepository repository = new AzSystemKeyPermissionRepository(DBOperation.ReadWriteSerializable))
+            {
+                AzAccessLevel level = new AzAccessLevel { ID = Guid.NewGuid(), Name = "Level", Data = "<Record />", CreationDate = DateTime.UtcNow, LastModifiedDate = DateTime.UtcNow };
+                level.UpdateCheckSum();
+                repository.AccessLevels.Add(level);
+                repository.Context.SaveChanges();
+            }
+
+            Assert.Empty(provider.GetAccessLevels());
+        }
+
         #endregion
 
         #region Member grants
@@ -366,22 +380,28 @@ namespace ASKAdminLib.Tests
         }
 
         [Fact]
-        public void DeleteMemberSystemKeyPermission_RemovesTheGrantAndItsKey_AndALevelNoOtherKeyUses()
+        public void DeleteMemberSystemKeyPermission_RemovesTheGrantAndItsKey_AndALevelNoOtherKeyUses_KeepsUnlimitedOnes()
         {
+            AddDefaults();
             AccessRecord shared = Record("Shared", 5);
             AzSystemKeyPermission sharing1 = AddKey("Sharing 1", shared);
             AzSystemKeyPermission sharing2 = provider.AddSystemKeyPermission("Sharing 2", 2, 0, shared, true, null, 0);
             AzSystemKeyPermission own = AddKey("Own", Record("Own level", 6));
+            AzSystemKeyPermission unlimited = provider.AddSystemKeyPermission("Unlimited", 1, 0, Record(Resources.Unlimited_Access_ID, 0), true, null, 0);
             AzMemberSystemKeyPermission sharedGrant = Grant("alice", sharing1);
             AzMemberSystemKeyPermission ownGrant = Grant("alice", own);
+            AzMemberSystemKeyPermission unlimitedGrant = Grant("alice", unlimited);
 
             provider.DeleteMemberSystemKeyPermission(sharedGrant.ID);
             provider.DeleteMemberSystemKeyPermission(ownGrant.ID);
+            provider.DeleteMemberSystemKeyPermission(unlimitedGrant.ID);
 
             Assert.Empty(provider.GetMemberSystemKeyPermissions());
             Assert.Equal(sharing2.ID, provider.GetSystemKeyPermissions().Single().ID);
             Assert.NotNull(provider.GetAccessLevel("Shared"));
             Assert.Null(provider.GetAccessLevel("Own level"));
+            // The shared unlimited level stays for the next key, though its only key is gone.
+            Assert.NotNull(provider.AddSystemKeyPermission("Next", 1, 0, Record(Resources.Unlimited_Access_ID, 0), true, null, 0));
         }
 
         #endregion

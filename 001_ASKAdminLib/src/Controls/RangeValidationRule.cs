@@ -121,8 +121,9 @@ namespace ASKAdminLib.Controls
                     IsValidRow = true;
                     for (int i = 0; i < CurrentDataGridRanges.Count; i++)
                     {
-                        // The row being edited is skipped so a range is never merged with itself.
-                        if (i != CurrentDataGridRowIndex)
+                        // The row being edited is skipped so a range is never merged with itself,
+                        // and so is a row already merged into it.
+                        if ((i != CurrentDataGridRowIndex) && !RowsToBeRemoved.Contains(i))
                         {
                             AccessFieldValueRange curr = CurrentDataGridRanges[i];
                             if (curr.Maximum != null && curr.Minimum != null && curr.IsValid)
@@ -174,17 +175,17 @@ namespace ASKAdminLib.Controls
 
                                 if (allow)
                                 {                                        
-                                    // The range only ever widens, and later rows are compared with
+                                    // The range only ever widens, and every row is compared again with
                                     // the widened bounds. Example: 10-20 merged with 21-30 becomes
-                                    // 10-30, which can then reach a row 31-40.
+                                    // 10-30, which can then reach a row 31-40 listed before either.
                                     if (range.Maximum < curr.Maximum)
                                         range.Maximum = curr.Maximum;
                                     if (range.Minimum > curr.Minimum)
                                         range.Minimum = curr.Minimum;
 
-                                    // Indices are added in ascending order. The caller removes
-                                    // those rows after the merged row is kept.
+                                    // The caller removes those rows after the merged row is kept.
                                     RowsToBeRemoved.Add(i);
+                                    i = -1;
 
                                     IsRefreshGrid = true;
                                     IsValidRow = true;

@@ -801,6 +801,7 @@ namespace ASKAdminLib.Controls
                 if (IsAddButtonClicked)//removing the new row
                 {
                     myRanges.RemoveAt(myRanges.Count - 1);
+                    FixTheRangesCount(-1);
                 }
                 // Undoes the charge made in dgRanges_BeginningEdit for a row created from the
                 // new-item row. An existing row instead gets back the values captured when editing
@@ -864,7 +865,8 @@ namespace ASKAdminLib.Controls
                     this.ClearTheEditStateOfDataGrid();
                 }
 
-                if ((e.Key == Key.Delete) && (Keyboard.Modifiers == ModifierKeys.None))
+                // While a cell is in edit, Delete erases a character, not the selected rows.
+                if (!IsRowEditing && (e.Key == Key.Delete) && (Keyboard.Modifiers == ModifierKeys.None))
                 {
                     DeleteSelectedCells();
                     // DeleteSelectedCells does not touch the shared total, so it is corrected here
