@@ -21,7 +21,7 @@ namespace Pritatro.Common.Communication
             if (file.Exists)
             {
                 // The file stays open until the request content is disposed.
-                var content = new StreamContent(new FileStream(appFullName, FileMode.Open));
+                var content = new StreamContent(new FileStream(appFullName, FileMode.Open, FileAccess.Read));
                 content.Headers.ContentType = new MediaTypeHeaderValue(HttpWrapperContentTypes.OctetStream);
                 RequestMessage.Content = content;
             }

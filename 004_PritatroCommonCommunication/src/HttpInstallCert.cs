@@ -23,7 +23,7 @@ namespace Pritatro.Common.Communication
             if (file.Exists)
             {
                 // The stream stays open as request content; the message owns it from here on.
-                var content = new StreamContent(new FileStream(certFullName, FileMode.Open));
+                var content = new StreamContent(new FileStream(certFullName, FileMode.Open, FileAccess.Read));
                 content.Headers.ContentType = new MediaTypeHeaderValue(HttpWrapperContentTypes.OctetStream);
                 RequestMessage.Content = content;
             }

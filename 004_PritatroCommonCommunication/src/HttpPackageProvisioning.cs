@@ -23,7 +23,7 @@ namespace Pritatro.Common.Communication
             
             if (File.Exists(provisioningPackageFullName))
             {
-                var content = new StreamContent(new FileStream(provisioningPackageFullName, FileMode.Open));
+                var content = new StreamContent(new FileStream(provisioningPackageFullName, FileMode.Open, FileAccess.Read));
                 content.Headers.ContentType = new MediaTypeHeaderValue(HttpWrapperContentTypes.OctetStream);
                 RequestMessage.Content = content;
 

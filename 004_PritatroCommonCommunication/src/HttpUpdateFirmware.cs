@@ -21,7 +21,7 @@ namespace Pritatro.Common.Communication
             // A missing file throws InvalidArgument at construction time.
             if (File.Exists(fwFullName))
             {
-                var content = new StreamContent(new FileStream(fwFullName, FileMode.Open));
+                var content = new StreamContent(new FileStream(fwFullName, FileMode.Open, FileAccess.Read));
                 content.Headers.ContentType = new MediaTypeHeaderValue(HttpWrapperContentTypes.OctetStream);
                 RequestMessage.Content = content;
             }

@@ -18,7 +18,7 @@ namespace Pritatro.Common.Communication
             // A missing file throws InvalidArgument before any request is built.
             if (File.Exists(licFullName))
             {
-                var content = new StreamContent(new FileStream(licFullName, FileMode.Open));
+                var content = new StreamContent(new FileStream(licFullName, FileMode.Open, FileAccess.Read));
                 content.Headers.ContentType = new MediaTypeHeaderValue(HttpWrapperContentTypes.OctetStream);
                 RequestMessage.Content = content;
             }

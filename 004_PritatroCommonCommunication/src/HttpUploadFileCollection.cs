@@ -23,7 +23,7 @@ namespace Pritatro.Common.Communication
             if (File.Exists(manifestFileName))
             {
                 // The stream is owned by the request content and is not disposed here.
-                var content = new StreamContent(new FileStream(manifestFileName, FileMode.Open));
+                var content = new StreamContent(new FileStream(manifestFileName, FileMode.Open, FileAccess.Read));
                 content.Headers.ContentType = new MediaTypeHeaderValue(HttpWrapperContentTypes.Xml);
                 RequestMessage.Content = content;
             }

@@ -261,21 +261,28 @@ namespace Pritatro.Common.Communication
                     sw.Flush();
                 }
 
-                HttpUploadFileCollection httpFile = new HttpUploadFileCollection(reqFilePath);
-                m_HttpExecutor.SendAndReceiveMessage(httpFile);
-
-                if (httpFile.ResponseData != null)
-                {
-                    filename = httpFile.ResponseData.fileCollection.fileName;
-                }
-                // Failing to delete the request file is ignored so it never hides the outcome of
-                // the request.
+                HttpUploadFileCollection httpFile;
                 try
                 {
-                    File.Delete(reqFilePath);
+                    httpFile = new HttpUploadFileCollection(reqFilePath);
+                    m_HttpExecutor.SendAndReceiveMessage(httpFile);
+
+                    if (httpFile.ResponseData != null)
+                    {
+                        filename = httpFile.ResponseData.fileCollection.fileName;
+                    }
                 }
-                catch
+                finally
                 {
+                    // The request file is deleted whether or not the request got through; failing
+                    // to delete it is ignored so it never hides the outcome of the request.
+                    try
+                    {
+                        File.Delete(reqFilePath);
+                    }
+                    catch
+                    {
+                    }
                 }
 
                 if (httpFile.ResultCode == HttpStatusCode.Created && !String.IsNullOrEmpty(filename))
@@ -365,8 +372,8 @@ namespace Pritatro.Common.Communication
                             // led here.
                             try
                             {
-                                Directory.Delete(extractLocation, true);
                                 File.Delete(tempDataPath);
+                                Directory.Delete(extractLocation, true);
                             }
                             catch
                             {

@@ -137,6 +137,32 @@ namespace Pritatro.Common.Communication.Tests
         }
 
         [Fact]
+        public void FileMessages_ReadOnlyFile_SendItsContent()
+        {
+            var file = TempFile(Bytes);
+            File.SetAttributes(file, FileAttributes.ReadOnly);
+
+            // A reader that shares the file for reading only refuses write access even to root,
+            // whom the read-only attribute does not stop.
+            using (File.OpenRead(file))
+            {
+                Action<HttpMessageBase> check = msg =>
+                {
+                    using (msg.RequestMessage)
+                    {
+                        Assert.Equal(Bytes, msg.RequestMessage.Content.ReadAsByteArrayAsync().Result);
+                    }
+                };
+                check(new HttpInstallApp(file, "a"));
+                check(new HttpInstallCert(file, "c"));
+                check(new HttpUpdateLicense(file));
+                check(new HttpUpdateFirmware(file));
+                check(new HttpPackageProvisioning(file));
+                check(new HttpUploadFileCollection(file));
+            }
+        }
+
+        [Fact]
         public void UpdateLicense_ThenListLicense()
         {
             OpenSession();
