@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using JobServiceAccessor;
 using Pritatro.Common.CommonConfigFiles;
 using Pritatro.Common.CustomException;
@@ -14,7 +15,8 @@ using Xunit;
 
 namespace TestJobServer.Tests
 {
-    // Three jobs are loaded and at most two are ended: at none left the server ends the process.
+    // Three jobs are loaded and at most two are ended, unless a second round is asked for: at none
+    // left in the last round the server ends the process.
     public class TestDPServerTests : TestDatasFolder
     {
         private readonly IDPServerAccessor dp;
@@ -90,6 +92,24 @@ namespace TestJobServer.Tests
         }
 
         [Fact]
+        public void LastJobFailed_EndsTheRoundAsAFinishedOneDoes()
+        {
+            ((TestDPServer)dp).SetNeedRunTimes(2);
+            for (int i = 1; i <= 3; i++)
+            {
+                service.JobFailed(JobUuid(i), CommonErrorCode.WRITECODEPLUG_FAILED);
+            }
+            // The next round is loaded 15 s after the last job of this one.
+            for (int wait = 0; wait < 300 && !File.Exists(Path.Combine(Dir, "PushEvent.eventObj")); wait++)
+            {
+                Thread.Sleep(100);
+            }
+            dp.FinishJob(new UpdateDPJobData { JobUuid = JobUuid(1) });
+
+            Assert.Equal(2, Read<int>("1.2"));
+        }
+
+        [Fact]
         public void PackageNotIntact_StopsLoading()
         {
             var package = Package(4);
@@ -115,6 +135,16 @@ namespace TestJobServer.Tests
             SerializationHelper.DataContract_SerializeToFile(new JobStatusUpdateResult(), Path.Combine(offP, "back.RollbackJob.JobStatusUpdateResult"));
             Assert.NotNull(dp.RollbackJob(job));
             Assert.Equal(new byte[] { 7, 7 }, dp.DownloadLastPBA(job.JobUuid.ToString(), default(TaskOpType)));
+        }
+
+        [Fact]
+        public void OffPMode_GetJobSummaryForDP_ReadsItsFileInTheOffPFolder()
+        {
+            var offP = Directory.CreateDirectory(Path.Combine(Dir, "OffP")).FullName;
+            var uuid = Guid.NewGuid();
+            SerializationHelper.DataContract_SerializeToFile(new JobSummary { JobUuid = uuid }, Path.Combine(offP, uuid + "_GetJobSummaryForDP.JobSummary"));
+
+            Assert.Equal(uuid, dp.GetJobSummaryForDP(uuid).JobUuid);
         }
     }
 }

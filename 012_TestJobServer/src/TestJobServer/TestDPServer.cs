@@ -196,7 +196,10 @@ namespace TestJobServer
                 finally
                 {
                     if (_totalJobCount <= 0)
+                    {
+                        _currentRunTimes++;
                         OneTimeEndEvent.Set();
+                    }
                 }
             }
             // This reads the count after the lock is released, so another thread may already have
@@ -359,8 +362,8 @@ namespace TestJobServer
                     // This pause gives the executor time to settle after its last job before the
                     // data is reset or the process quits.
                     Thread.Sleep(new TimeSpan(0, 0, 15));
-                    // _currentRunTimes only advances in FinishJob. A round that ends through
-                    // JobFailed signals this thread without moving the counter forward.
+                    // FinishJob or JobFailed advanced _currentRunTimes before signalling this
+                    // thread.
                     if (_currentRunTimes < _needRunTime)
                     {
                         lock (_locker)
@@ -574,7 +577,10 @@ namespace TestJobServer
 
         public JobStatusUpdateResult StartExecutingJob(ExecutorJobBase jobInfo, bool autoRevertJobStatus = true)
         {
-            return Pop_Executing_JobStatusUpdateResult_ByUuid(jobInfo.JobUuid);
+            lock (_locker)
+            {
+                return Pop_Executing_JobStatusUpdateResult_ByUuid(jobInfo.JobUuid);
+            }
         }
 
         public JobStatusUpdateResult RollbackJob(ExecutorJobBase jobInfo)
@@ -671,6 +677,9 @@ namespace TestJobServer
             {
                 if (CheckServerAvailable())
                 {
+                    // Outside offline testing the list is always empty.
+                    if (!IsOffPTesting())
+                        return new List<JobSummary>();
                     var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
 
                     // Each pending summary file is read again on every call, so renames from start

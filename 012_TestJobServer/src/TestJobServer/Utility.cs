@@ -20,8 +20,8 @@ namespace TestJobServer
             if (!Directory.Exists(testFolder))
             {
                 // A path of three characters or fewer, such as "C:\", is taken as a drive root,
-                // where the upward search stops.
-                if (path.Length <= 3)
+                // where the upward search stops; so is a folder with no parent, such as a share root.
+                if (path.Length <= 3 || Directory.GetParent(path) == null)
                 {
                     return string.Empty;
                 }
