@@ -97,9 +97,9 @@ namespace TestJobServer
                 // the process never exits.
                 _runningJobs.Remove(jobKey);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Console.WriteLine("Writing the result of " + jobKey + " failed: " + ex.Message);
             }
         }
 
