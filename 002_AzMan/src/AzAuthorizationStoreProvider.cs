@@ -18,9 +18,10 @@ namespace AzMan
     {
         /// <summary>
         /// Holds the single shared provider; GetInstance creates it lazily on first call and every
-        /// later call returns the same object.
+        /// later call returns the same object. It is set only once the provider is initialized.
         /// </summary>
         private static AzAuthorizationStoreProvider instance;
+        private static readonly object instanceLock = new object();
         private const string DefaultConnectionStringName = "AuthorizationServices";
         private readonly string DefaultProviderName = Resources.AzMan_DefaultAuthorizationStoreProviderName;
         private readonly string DefaultProviderDescription = Resources.AzMan_DefaultAuthorizationStoreProviderDescription;
@@ -44,14 +45,19 @@ namespace AzMan
 
         internal static AzAuthorizationStoreProvider GetInstance()
         {
-            // Two threads calling this at the same time may each build and initialize a provider,
-            // because the check and the assignment are not locked.
-            if (instance == null)
+            // The check and the creation are locked, so two threads calling this at the same time
+            // get one provider; one whose initialization fails is not kept, and the next call
+            // builds it again.
+            lock (instanceLock)
             {
-                instance = new AzAuthorizationStoreProvider();
-                // Initialization runs here, not in the constructor, so a null name gets the
-                // default provider name and an empty config gets the default description.
-                instance.Initialize(null, new NameValueCollection());
+                if (instance == null)
+                {
+                    AzAuthorizationStoreProvider provider = new AzAuthorizationStoreProvider();
+                    // Initialization runs here, not in the constructor, so a null name gets the
+                    // default provider name and an empty config gets the default description.
+                    provider.Initialize(null, new NameValueCollection());
+                    instance = provider;
+                }
             }
 
             return instance;

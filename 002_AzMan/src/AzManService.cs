@@ -22,6 +22,11 @@ namespace AzMan
         /// </summary>
         private static AzManService instance;
 
+        /// <summary>
+        /// Locks the creation of the instance, so that two first calls at once get one instance.
+        /// </summary>
+        private static readonly object instanceLock = new object();
+
         private AzAuthorizationStoreProvider azmanStoreProvider;
 
         /// <summary>
@@ -57,9 +62,12 @@ namespace AzMan
         {
             // The constructor and the provider lookup run only on the first call. Later calls
             // return the same object without touching the database.
-            if (instance == null)
+            lock (instanceLock)
             {
-                instance = new AzManService();
+                if (instance == null)
+                {
+                    instance = new AzManService();
+                }
             }
             return instance;
         }

@@ -196,8 +196,8 @@ namespace AzMan
         ///  Remove assigned permission from role
         /// </summary>
         /// <param name="roleId">Guid roleId</param>
-        /// <param name="permId">int permId</param>
-        public void DeleteRolePermission(Guid roleId, int permId)
+        /// <param name="permId">Guid permId</param>
+        public void DeleteRolePermission(Guid roleId, Guid permId)
         {
             using (AzPermissionRepository repository = new AzPermissionRepository())
             {

@@ -42,14 +42,18 @@ namespace AzMan
         /// <returns>AzSqlMembershipStoreProvider instance</returns>
         public static IAzSqlMembershipStoreProvider GetInstance()
         {
-            // The instance is created lazily with no lock, so two threads arriving together can
-            // each build and initialize a provider; the last assignment wins.
-            if (instance == null)
+            // The instance is created lazily under a lock, so two threads arriving together get
+            // one provider; one whose initialization fails is not kept.
+            lock (instanceLock)
             {
-                instance = new AzSqlMembershipStoreProvider();
-                // An empty collection is passed because Initialize rejects a null config; a null
-                // name falls back to the default provider name.
-                instance.Initialize(null, new NameValueCollection());
+                if (instance == null)
+                {
+                    AzSqlMembershipStoreProvider provider = new AzSqlMembershipStoreProvider();
+                    // An empty collection is passed because Initialize rejects a null config; a null
+                    // name falls back to the default provider name.
+                    provider.Initialize(null, new NameValueCollection());
+                    instance = provider;
+                }
             }
 
             return instance;
@@ -560,8 +564,8 @@ namespace AzMan
                         LastModifiedDate = msUser.LastModifiedDate.ToShortDateString(),
 
                         IsActivated = msUser.IsActivated,
-                        IsLockedOut = user1.IsLockedOut,
-                        IsApproved = user1.IsApproved
+                        IsLockedOut = user1 != null ? user1.IsLockedOut : false,
+                        IsApproved = user1 != null ? user1.IsApproved : false
                     });
                 }
                 else
@@ -618,8 +622,8 @@ namespace AzMan
                     LastModifiedDate = azMembershipUser.LastModifiedDate.ToShortDateString(),
 
                     IsActivated = azMembershipUser.IsActivated,
-                    IsLockedOut = user.IsLockedOut,
-                    IsApproved = user.IsApproved
+                    IsLockedOut = user != null ? user.IsLockedOut : false,
+                    IsApproved = user != null ? user.IsApproved : false
                 };
             }
             // Null means no store record, even if a membership user with that name exists.
@@ -829,6 +833,11 @@ namespace AzMan
         /// Unique instance of AzSqlMembershipStoreProvider
         /// </summary>
         static AzSqlMembershipStoreProvider instance = null;
+
+        /// <summary>
+        /// Locks the creation of the instance
+        /// </summary>
+        static readonly object instanceLock = new object();
 
         /// <summary>
         /// 99 is reserved as the "no filter" value, so no MemberType may take it.

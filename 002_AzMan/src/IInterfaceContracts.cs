@@ -288,9 +288,9 @@ namespace AzMan
 
         void DeleteRolePermission(AzRolePermission permission);
         /// <summary>
-        /// The permission id is an int here, while role ids are Guids.
+        /// Takes the ids of the role and of the permission, both Guids.
         /// </summary>
-        void DeleteRolePermission(Guid roleId, int permId);
+        void DeleteRolePermission(Guid roleId, Guid permId);
     }
 
     #endregion

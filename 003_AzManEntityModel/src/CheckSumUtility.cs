@@ -22,8 +22,10 @@ namespace AzMan.EntityModel
 
             cmbHashBytes  = Encoding.UTF8.GetBytes(cmbHashString);
             // A new hasher per call; nothing is shared between threads.
-            SHA256 shaM = new SHA256Managed();
-            return shaM.ComputeHash(cmbHashBytes);
+            using (SHA256 shaM = new SHA256Managed())
+            {
+                return shaM.ComputeHash(cmbHashBytes);
+            }
         }
 
         /// <summary>

@@ -31,6 +31,53 @@ namespace AzMan.Tests
             }
         }
 
+        /// <summary>
+        /// A first GetInstance that the store fails, for a database folder that is not there yet and
+        /// then for a user role that lacks its AzRole row, is made again by the next call once the
+        /// store is mended, with the settings row and the role defaults that a first use writes.
+        /// </summary>
+        [Fact]
+        public void J1_FirstUseThatTheStoreFailedIsMadeAgain()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "azman-" + Guid.NewGuid());
+            AppDomain domain = AppDomain.CreateDomain("J1 again", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("DataDirectory", folder + Path.DirectorySeparatorChar);
+                domain.DoCallBack(FailedFirstUse);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private static void FailedFirstUse()
+        {
+            Assert.Throws<Exception>(() => AzManService.GetInstance());
+            Directory.CreateDirectory((string)AppDomain.CurrentDomain.GetData("DataDirectory"));
+            Roles.CreateRole(AzDefinitions.RMClientUser);
+            Assert.Throws<Exception>(() => AzManService.GetInstance());
+            using (var context = new AzmanContext())
+            {
+                context.AzRoles.Add(new AzRole
+                {
+                    ID = Guid.NewGuid(), Type = (int)RoleType.User, Owner_RoleId = context.aspnet_Roles.Single().RoleId,
+                    CreationDate = DateTime.UtcNow, LastModifiedDate = DateTime.UtcNow
+                });
+                context.SaveChanges();
+            }
+
+            AzManService.GetInstance();
+
+            using (var context = new AzmanContext())
+            {
+                Assert.Equal(28, context.AzGlobalLookups.Single().CurrentRID);
+                Assert.Equal(AzDefinitions.RMClientUser, context.AzRolePermissions.Include("aspnet_Roles").Single().aspnet_Roles.RoleName);
+            }
+        }
+
         private static void FirstUse()
         {
             StoredRole(AzDefinitions.RMClientUser, RoleType.User);

@@ -143,6 +143,17 @@ namespace AzMan.Tests
         }
 
         [Fact]
+        public void J7_DeleteARolePermissionByRoleAndPermission()
+        {
+            service.AddRole("J7 Removed", "Uploaders", RoleType.User);
+            var permission = Assert.Single(service.GetRolePermissions("J7 Removed"));
+
+            new AzPermissionProvider().DeleteRolePermission(permission.Role_ID.Value, permission.Permission_ID.Value);
+
+            Assert.Empty(service.GetRolePermissions("J7 Removed"));
+        }
+
+        [Fact]
         public void J8_AddCheckAndRemoveASystemKeyOnARole_DuplicateRefused()
         {
             service.AddRole("J8 Role", "Key holders", RoleType.User);
