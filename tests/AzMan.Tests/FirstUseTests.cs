@@ -16,19 +16,7 @@ namespace AzMan.Tests
         [Fact]
         public void J1_FirstUseSeedsSettingsPermissionAndUserRolesDefaults()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "azman-" + Guid.NewGuid());
-            Directory.CreateDirectory(folder);
-            AppDomain domain = AppDomain.CreateDomain("J1", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.SetData("DataDirectory", folder + Path.DirectorySeparatorChar);
-                domain.DoCallBack(FirstUse);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                Directory.Delete(folder, true);
-            }
+            InOwnDomain(FirstUse, true);
         }
 
         /// <summary>
@@ -39,12 +27,19 @@ namespace AzMan.Tests
         [Fact]
         public void J1_FirstUseThatTheStoreFailedIsMadeAgain()
         {
+            InOwnDomain(FailedFirstUse, false);
+        }
+
+        private static void InOwnDomain(CrossAppDomainDelegate body, bool folderExists)
+        {
             string folder = Path.Combine(Path.GetTempPath(), "azman-" + Guid.NewGuid());
-            AppDomain domain = AppDomain.CreateDomain("J1 again", null, AppDomain.CurrentDomain.SetupInformation);
+            if (folderExists)
+                Directory.CreateDirectory(folder);
+            AppDomain domain = AppDomain.CreateDomain("J1", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
                 domain.SetData("DataDirectory", folder + Path.DirectorySeparatorChar);
-                domain.DoCallBack(FailedFirstUse);
+                domain.DoCallBack(body);
             }
             finally
             {
@@ -59,15 +54,7 @@ namespace AzMan.Tests
             Directory.CreateDirectory((string)AppDomain.CurrentDomain.GetData("DataDirectory"));
             Roles.CreateRole(AzDefinitions.RMClientUser);
             Assert.Throws<Exception>(() => AzManService.GetInstance());
-            using (var context = new AzmanContext())
-            {
-                context.AzRoles.Add(new AzRole
-                {
-                    ID = Guid.NewGuid(), Type = (int)RoleType.User, Owner_RoleId = context.aspnet_Roles.Single().RoleId,
-                    CreationDate = DateTime.UtcNow, LastModifiedDate = DateTime.UtcNow
-                });
-                context.SaveChanges();
-            }
+            StoredAzRole(AzDefinitions.RMClientUser, RoleType.User);
 
             AzManService.GetInstance();
 
@@ -106,6 +93,11 @@ namespace AzMan.Tests
         private static void StoredRole(string name, RoleType type)
         {
             Roles.CreateRole(name);
+            StoredAzRole(name, type);
+        }
+
+        private static void StoredAzRole(string name, RoleType type)
+        {
             using (var context = new AzmanContext())
             {
                 context.AzRoles.Add(new AzRole
