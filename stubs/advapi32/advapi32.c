@@ -1,6 +1,6 @@
 /*
  * Stands in for advapi32.dll!LookupAccountName (LookupAccountNameW), which Linux lacks.
- * Mapped for AzMan.dll by the <dllmap> in 002_AzMan/AzMan.dll.config.
+ * Mapped for AzMan.dll by the <dllmap> in AzMan/AzMan.dll.config.
  *
  * An account known to this machine (a local user, else a local group, as getpwnam/getgrnam find it)
  * maps to the SID S-1-22-1-<uid> ("Unix User") or S-1-22-2-<gid> ("Unix Group"); the name may carry
