@@ -91,10 +91,10 @@ namespace PasswordVaultAPI
 
             // the password vault value, p, is put through a hash h(p) = q
             // q is what is returned, so p is never shown outside of this function
-            SHA512 fifthHasher = new SHA512Managed();
+            SHA512 sha512Hasher = new SHA512Managed();
             // The value is encoded as ASCII before hashing, so callers must hash the same ASCII
             // bytes to get a matching result. An empty property value still yields a 64-byte hash.
-            returnValue = fifthHasher.ComputeHash(Encoding.ASCII.GetBytes(passwordVaultPropertyValue));
+            returnValue = sha512Hasher.ComputeHash(Encoding.ASCII.GetBytes(passwordVaultPropertyValue));
 
             return returnValue;
         }
