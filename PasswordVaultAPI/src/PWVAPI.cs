@@ -94,9 +94,7 @@ namespace PasswordVaultAPI
             SHA512 sha512Hasher = new SHA512Managed();
             // The value is encoded as ASCII before hashing, so callers must hash the same ASCII
             // bytes to get a matching result. An empty property value still yields a 64-byte hash.
-            returnValue = sha512Hasher.ComputeHash(Encoding.ASCII.GetBytes(passwordVaultPropertyValue));
-
-            return returnValue;
+            return sha512Hasher.ComputeHash(Encoding.ASCII.GetBytes(passwordVaultPropertyValue));
         }
 
         /// <summary>
