@@ -31,7 +31,7 @@ namespace RmTestUtility
         /// combined with "&amp;" are meant to be split on that character, so no single value may
         /// contain "&amp;".
         /// </summary>
-        public const string PBB_Converged = "PBB" + "&" + Converged;
+        public const string PBB_Converged = PBB + "&" + Converged;
 
         public const string ASTRO_PBB_Converged = ASTRO + "&" + PBB + "&" + Converged;
 
