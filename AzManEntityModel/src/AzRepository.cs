@@ -47,16 +47,14 @@ namespace AzMan.EntityModel
         /// </summary>
         public virtual TEntity Get(TKey key)
         {
-            TEntity entity = DoGetByKey(key);
-            return entity;
+            return DoGetByKey(key);
         }
         /// <summary>
         /// Returns a detached copy; changes to it are not saved unless it is passed to Update.
         /// </summary>
         public virtual TEntity GetNoTracking(TKey key)
         {
-            TEntity entity = DoGetByKeyNoTracking(key);
-            return entity;
+            return DoGetByKeyNoTracking(key);
         }
         public virtual bool Exists(Expression<Func<TEntity, bool>> expression)
         {
@@ -96,16 +94,14 @@ namespace AzMan.EntityModel
         /// </summary>
         public virtual IEnumerable<TEntity> GetAll()
         {
-            var list = DbSet.ToList<TEntity>();
-            return list;
+            return DbSet.ToList<TEntity>();
         }
         public virtual IEnumerable<TEntity> GetAll(
             Expression<Func<TEntity, bool>> expression,
             Expression<Func<TEntity, object>> sortPredicate,
             SortOrder sortOrder)
         {
-            IEnumerable<TEntity> list = DoFindAll(expression, sortPredicate, sortOrder);
-            return list;
+            return DoFindAll(expression, sortPredicate, sortOrder);
         }
         public virtual long GetAllCount()
         {
