@@ -12,7 +12,7 @@ namespace Pritatro.Common.Communication
         HaveNoJob = 14
     }
 
-    public enum FactorResetReasonCode
+    public enum FactoryResetReasonCode
     {
         AdminFactoryReset = 10,
     }

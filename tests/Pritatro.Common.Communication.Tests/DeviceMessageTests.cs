@@ -242,7 +242,7 @@ namespace Pritatro.Common.Communication.Tests
             device.Apps["navigator"] = Bytes;
             OpenSession();
 
-            Send(new HttpFactoryReset((int)FactorResetReasonCode.AdminFactoryReset, "admin"));
+            Send(new HttpFactoryReset((int)FactoryResetReasonCode.AdminFactoryReset, "admin"));
 
             Assert.Equal(10, device.ResetCode);
             Assert.Empty(device.Apps);
