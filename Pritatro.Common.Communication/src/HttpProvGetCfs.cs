@@ -21,8 +21,7 @@ namespace Pritatro.Common.Communication
         {
             base.HandleResponse(response);
 
-            var result = response.Content.ReadAsStringAsync().Result;
-            CFSHardwareID = result;
+            CFSHardwareID = response.Content.ReadAsStringAsync().Result;
         }
     }
 }

@@ -23,8 +23,7 @@ namespace Pritatro.Common.Communication
         {
             base.HandleResponse(response);
 
-            var result = response.Content.ReadAsStringAsync().Result;
-            SerialNumber = result;
+            SerialNumber = response.Content.ReadAsStringAsync().Result;
         }
     }
 }
