@@ -119,7 +119,7 @@ namespace Pritatro.Common.Communication
 
                 CodeplugCommFileHeader header = new CodeplugCommFileHeader()
                 {
-                    HeaderVer = (byte)16,
+                    HeaderVer = 16,
                     FullDelta = FullDeltaCodeplug.FULL_CODEPLUG,
                     Level = InfoLevel.ExtendedInfo,
                 };
