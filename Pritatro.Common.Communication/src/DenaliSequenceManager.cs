@@ -91,22 +91,22 @@ namespace Pritatro.Common.Communication
                     sw.WriteLine("</target_check>");
                     // Only fields without BypassMissing become ish_check entries, so an empty list
                     // leaves target_check as the only check.
-                    foreach (ValidationField tuple in pbaObject.ValidationFields)
+                    foreach (ValidationField field in pbaObject.ValidationFields)
                     {
-                        if (!tuple.BypassMissing)
+                        if (!field.BypassMissing)
                         {
                             sw.WriteLine("<ish_check>");
                             // These lines use the WriteLine(format, arg) overload, so the
                             // placeholder is filled in just as string.Format does in the lines
                             // above.
-                            sw.WriteLine("<Partition>{0}</Partition>", tuple.PartitionID);
-                            sw.WriteLine("<BlockType>{0}</BlockType>", tuple.BlockType);
-                            sw.WriteLine("<BlockID>{0}</BlockID>", tuple.BlockID);
-                            sw.WriteLine("<OffsetInBits>{0}</OffsetInBits>", tuple.OffsetInBits);
-                            sw.WriteLine("<LengthInBits>{0}</LengthInBits>", tuple.LengthInBits);
+                            sw.WriteLine("<Partition>{0}</Partition>", field.PartitionID);
+                            sw.WriteLine("<BlockType>{0}</BlockType>", field.BlockType);
+                            sw.WriteLine("<BlockID>{0}</BlockID>", field.BlockID);
+                            sw.WriteLine("<OffsetInBits>{0}</OffsetInBits>", field.OffsetInBits);
+                            sw.WriteLine("<LengthInBits>{0}</LengthInBits>", field.LengthInBits);
                             // The field content is written as Base64 so that raw bytes fit inside
                             // the XML text.
-                            sw.WriteLine("<Value>{0}</Value>", Convert.ToBase64String(tuple.Content));
+                            sw.WriteLine("<Value>{0}</Value>", Convert.ToBase64String(field.Content));
                             sw.WriteLine("</ish_check>");
                         }
                     }
