@@ -299,13 +299,13 @@ namespace Pritatro.Common.Communication
                             ZipFile.ExtractToDirectory(tempDataPath, extractLocation);
                             // Only the top level of the extracted package is searched for the
                             // manifest.
-                            string[] array = Directory.GetFiles(extractLocation, MANIFEST);
+                            string[] manifestFiles = Directory.GetFiles(extractLocation, MANIFEST);
 
                             string codeplugPath = null;
-                            if (array.Count() > 0)
+                            if (manifestFiles.Count() > 0)
                             {
                                 XmlDocument doc = new XmlDocument();
-                                doc.Load(array[0]);
+                                doc.Load(manifestFiles[0]);
                                 var fileRequest = doc.GetElementsByTagName(FILE_REQUEST);
 
                                 // Every filerequest must be an LMRCodePlug entry with Success
