@@ -91,22 +91,22 @@ namespace Pritatro.Common.Communication
                     sw.WriteLine("</target_check>");
                     // Only fields without BypassMissing become ish_check entries, so an empty list
                     // leaves target_check as the only check.
-                    foreach (ValidationField tuple in pbaObject.ValidationFields)
+                    foreach (ValidationField field in pbaObject.ValidationFields)
                     {
-                        if (!tuple.BypassMissing)
+                        if (!field.BypassMissing)
                         {
                             sw.WriteLine("<ish_check>");
                             // These lines use the WriteLine(format, arg) overload, so the
                             // placeholder is filled in just as string.Format does in the lines
                             // above.
-                            sw.WriteLine("<Partition>{0}</Partition>", tuple.PartitionID);
-                            sw.WriteLine("<BlockType>{0}</BlockType>", tuple.BlockType);
-                            sw.WriteLine("<BlockID>{0}</BlockID>", tuple.BlockID);
-                            sw.WriteLine("<OffsetInBits>{0}</OffsetInBits>", tuple.OffsetInBits);
-                            sw.WriteLine("<LengthInBits>{0}</LengthInBits>", tuple.LengthInBits);
+                            sw.WriteLine("<Partition>{0}</Partition>", field.PartitionID);
+                            sw.WriteLine("<BlockType>{0}</BlockType>", field.BlockType);
+                            sw.WriteLine("<BlockID>{0}</BlockID>", field.BlockID);
+                            sw.WriteLine("<OffsetInBits>{0}</OffsetInBits>", field.OffsetInBits);
+                            sw.WriteLine("<LengthInBits>{0}</LengthInBits>", field.LengthInBits);
                             // The field content is written as Base64 so that raw bytes fit inside
                             // the XML text.
-                            sw.WriteLine("<Value>{0}</Value>", Convert.ToBase64String(tuple.Content));
+                            sw.WriteLine("<Value>{0}</Value>", Convert.ToBase64String(field.Content));
                             sw.WriteLine("</ish_check>");
                         }
                     }
@@ -119,7 +119,7 @@ namespace Pritatro.Common.Communication
 
                 CodeplugCommFileHeader header = new CodeplugCommFileHeader()
                 {
-                    HeaderVer = (byte)16,
+                    HeaderVer = 16,
                     FullDelta = FullDeltaCodeplug.FULL_CODEPLUG,
                     Level = InfoLevel.ExtendedInfo,
                 };
@@ -299,13 +299,13 @@ namespace Pritatro.Common.Communication
                             ZipFile.ExtractToDirectory(tempDataPath, extractLocation);
                             // Only the top level of the extracted package is searched for the
                             // manifest.
-                            string[] array = Directory.GetFiles(extractLocation, MANIFEST);
+                            string[] manifestFiles = Directory.GetFiles(extractLocation, MANIFEST);
 
                             string codeplugPath = null;
-                            if (array.Count() > 0)
+                            if (manifestFiles.Count() > 0)
                             {
                                 XmlDocument doc = new XmlDocument();
-                                doc.Load(array[0]);
+                                doc.Load(manifestFiles[0]);
                                 var fileRequest = doc.GetElementsByTagName(FILE_REQUEST);
 
                                 // Every filerequest must be an LMRCodePlug entry with Success
