@@ -63,7 +63,7 @@ namespace Pritatro.CommonCPS.Server.ServiceModel
         /// <summary>
         /// Set by the owner to drop the session from its table, keyed by session id.
         /// </summary>
-        public ChannelEvent ChannelUnvailable { get; set; }
+        public ChannelEvent ChannelUnavailable { get; set; }
 
         /// <summary>
         /// Set by the owner to unregister the subscriber from event publishing.
@@ -98,9 +98,9 @@ namespace Pritatro.CommonCPS.Server.ServiceModel
 
             // Runs after subscriber removal so no event is fired to a session already gone from
             // the table.
-            if (ChannelUnvailable != null)
+            if (ChannelUnavailable != null)
             {
-                ChannelUnvailable(SessionInfo.SessionId);
+                ChannelUnavailable(SessionInfo.SessionId);
             }
         }
     }

@@ -54,7 +54,7 @@ namespace ServiceModelExample
             var session = new RMSession(Guid.NewGuid().ToString(), "session-1", channel, new ClientInfo(), true);
             session.Subscriber = new EventSubscriber();
             session.SubscriberRemove = subscriber => Console.WriteLine("subscriber removed");
-            session.ChannelUnvailable = sessionId =>
+            session.ChannelUnavailable = sessionId =>
             {
                 sessions.Remove(sessionId);
                 Console.WriteLine("session " + sessionId + " removed, " + sessions.Count + " left");

@@ -35,7 +35,7 @@ namespace Pritatro.CommonCPS.Server.ServiceModel.Tests
             var session = new RMSession("client", "s1", channel, new ClientInfo(), needCallback);
             session.Subscriber = new Subscriber();
             session.SubscriberRemove = s => log.Add(s == session.Subscriber ? "subscriber removed" : "other removed");
-            session.ChannelUnvailable = id => log.Add("unavailable " + id);
+            session.ChannelUnavailable = id => log.Add("unavailable " + id);
             return session;
         }
 
