@@ -52,7 +52,7 @@ namespace Pritatro.CommonCPS.Server.ServiceModel
         /// <summary>
         /// An AutoResetEvent lets one waiting thread through per Set and then resets itself.
         /// </summary>
-        public static AutoResetEvent RWJbcSyncSingal
+        public static AutoResetEvent RWJbcSyncSignal
         {
             get; set;
         }
