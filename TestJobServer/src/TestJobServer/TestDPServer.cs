@@ -91,8 +91,7 @@ namespace TestJobServer
             {
                 foreach (string id in idList)
                 {
-                    var result = QueryJobForDevice(id);
-                    ret.Add(result);
+                    ret.Add(QueryJobForDevice(id));
                 }
 
                 return ret;
@@ -267,8 +266,7 @@ namespace TestJobServer
                             Globals.bRMServerConnected = true;
                         else
                         {
-                            var ret = Connect();
-                            Globals.bRMServerConnected = ret;
+                            Globals.bRMServerConnected = Connect();
                         }
                     }
 
