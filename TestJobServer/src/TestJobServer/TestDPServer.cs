@@ -461,8 +461,8 @@ namespace TestJobServer
                 {
                     var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                     // First throws if the offline folder holds no last-PBA file.
-                    var allFiles = offP_TestData.GetFiles().First(item => (item.Extension == TestConstants.OffP_Ext_LastPBA));
-                    return File.ReadAllBytes(allFiles.FullName);
+                    var lastPbaFile = offP_TestData.GetFiles().First(item => (item.Extension == TestConstants.OffP_Ext_LastPBA));
+                    return File.ReadAllBytes(lastPbaFile.FullName);
                 }
                 // An unknown uuid gives an empty array, not null; a badly formed uuid string makes
                 // the Guid constructor throw.
@@ -588,8 +588,8 @@ namespace TestJobServer
                 var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                 // Rollback reverses the rename done at start, turning ".Executing" back into
                 // ".PendingDP".
-                var allPendingFiles = offP_TestData.GetFiles().Where(Test_Choose_Executing_JobSummary());
-                var match = allPendingFiles.Where(item => item.Name.Contains(jobInfo.JobUuid.ToString()));
+                var allExecutingFiles = offP_TestData.GetFiles().Where(Test_Choose_Executing_JobSummary());
+                var match = allExecutingFiles.Where(item => item.Name.Contains(jobInfo.JobUuid.ToString()));
                 if (match.Any())
                 {
                     var jobSummaryFileInfo = match.First();
