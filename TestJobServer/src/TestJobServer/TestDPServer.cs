@@ -650,7 +650,7 @@ namespace TestJobServer
                 if (IsOffPTesting())
                 {
                     var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
-                    var all = offP_TestData.GetFiles().Where(Test_Choose_Canceled_JobSummary());
+                    var all = offP_TestData.GetFiles().Where(Test_Choose_Canceled_ClientEventInfo());
                     foreach (var uuid in downloadedStatusOffJobUuids)
                     {
                         // This is a substring match on the file name, so a uuid that appears
@@ -731,7 +731,7 @@ namespace TestJobServer
                             (item.Name.Contains(".PendingDP")));
         }
 
-        private static Func<FileInfo, bool> Test_Choose_Canceled_JobSummary()
+        private static Func<FileInfo, bool> Test_Choose_Canceled_ClientEventInfo()
         {
             return item => ((item.Name.EndsWith(typeof (ClientEventInfo).Name)) && (item.Name.Contains(TestConstants.OffP_Ext_Canceled)));
         }
