@@ -91,8 +91,7 @@ namespace TestJobServer
             {
                 foreach (string id in idList)
                 {
-                    var result = QueryJobForDevice(id);
-                    ret.Add(result);
+                    ret.Add(QueryJobForDevice(id));
                 }
 
                 return ret;
@@ -267,8 +266,7 @@ namespace TestJobServer
                             Globals.bRMServerConnected = true;
                         else
                         {
-                            var ret = Connect();
-                            Globals.bRMServerConnected = ret;
+                            Globals.bRMServerConnected = Connect();
                         }
                     }
 
@@ -463,8 +461,8 @@ namespace TestJobServer
                 {
                     var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                     // First throws if the offline folder holds no last-PBA file.
-                    var allFiles = offP_TestData.GetFiles().First(item => (item.Extension == TestConstants.OffP_Ext_LastPBA));
-                    return File.ReadAllBytes(allFiles.FullName);
+                    var lastPbaFile = offP_TestData.GetFiles().First(item => (item.Extension == TestConstants.OffP_Ext_LastPBA));
+                    return File.ReadAllBytes(lastPbaFile.FullName);
                 }
                 // An unknown uuid gives an empty array, not null; a badly formed uuid string makes
                 // the Guid constructor throw.
@@ -590,8 +588,8 @@ namespace TestJobServer
                 var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
                 // Rollback reverses the rename done at start, turning ".Executing" back into
                 // ".PendingDP".
-                var allPendingFiles = offP_TestData.GetFiles().Where(Test_Choose_Executing_JobSummary());
-                var match = allPendingFiles.Where(item => item.Name.Contains(jobInfo.JobUuid.ToString()));
+                var allExecutingFiles = offP_TestData.GetFiles().Where(Test_Choose_Executing_JobSummary());
+                var match = allExecutingFiles.Where(item => item.Name.Contains(jobInfo.JobUuid.ToString()));
                 if (match.Any())
                 {
                     var jobSummaryFileInfo = match.First();
@@ -652,7 +650,7 @@ namespace TestJobServer
                 if (IsOffPTesting())
                 {
                     var offP_TestData = new DirectoryInfo(OffP.OffP_TestServerHelper.OffP_TestData_WorkSpace_Folder);
-                    var all = offP_TestData.GetFiles().Where(Test_Choose_Canceled_JobSummary());
+                    var all = offP_TestData.GetFiles().Where(Test_Choose_Canceled_ClientEventInfo());
                     foreach (var uuid in downloadedStatusOffJobUuids)
                     {
                         // This is a substring match on the file name, so a uuid that appears
@@ -733,7 +731,7 @@ namespace TestJobServer
                             (item.Name.Contains(".PendingDP")));
         }
 
-        private static Func<FileInfo, bool> Test_Choose_Canceled_JobSummary()
+        private static Func<FileInfo, bool> Test_Choose_Canceled_ClientEventInfo()
         {
             return item => ((item.Name.EndsWith(typeof (ClientEventInfo).Name)) && (item.Name.Contains(TestConstants.OffP_Ext_Canceled)));
         }
