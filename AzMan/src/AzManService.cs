@@ -1288,7 +1288,7 @@ namespace AzMan
                         // Any CurrentRID other than 28 counts as initialised. The update method
                         // writes 1 for true and 28 for false, so a stored value such as 5 also
                         // reads as initialised.
-                        isAdminRoleInitialized = (storeAuthSettings.CurrentRID != 28);
+                        isAdminRoleInitialized = (storeAuthSettings.CurrentRID != AzDefinitions.InitialRIDSeed);
                     }
                 }
             }
@@ -1320,7 +1320,7 @@ namespace AzMan
                     {
                         // true stores 1 and false stores 28. This matches the test in
                         // IsAdminRoleInitialized.
-                        azUpdateRoleInitSettings.CurrentRID = (value == true ? 1 : 28);
+                        azUpdateRoleInitSettings.CurrentRID = (value == true ? 1 : AzDefinitions.InitialRIDSeed);
                     }
 
                     /*  Commit. This will ensure that ANY changes to the record

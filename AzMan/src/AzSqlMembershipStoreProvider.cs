@@ -105,7 +105,7 @@ namespace AzMan
                     AzGlobalLookup lookup = new AzGlobalLookup
                     {
                         ID = Guid.NewGuid(),
-                        CurrentRID = 28
+                        CurrentRID = AzDefinitions.InitialRIDSeed
 
                     };
 
