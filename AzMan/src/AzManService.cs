@@ -111,8 +111,8 @@ namespace AzMan
             // AllUsers. These two roles are therefore left out of the roles offered for manual
             // assignment.
             var unAssignableRole = new string[]{
-                "AllMachines",
-                "AllUsers"            
+                AzDefinitions.AllMachines,
+                AzDefinitions.AllUsers            
             };
 
             // The names are compared with default string equality, so the exclusion is exact and
@@ -445,7 +445,7 @@ namespace AzMan
                 //Check whether the role to be deleted is RMAdmin,
                 //if yes then check whether there is any other RMAdmin
                 //If No, then throw exception, else delete the RmAdmin'
-                if (roleName == "RM Administrator" && !whetherRemoveLastRMAdmin && (!CanRemoveAdminMember()))
+                if (roleName == AzDefinitions.RMAdministrator && !whetherRemoveLastRMAdmin && (!CanRemoveAdminMember()))
                 {
                     // The guard applies only to the exact name "RM Administrator" and only when
                     // the override flag is false. The message is the enum member's name, so
@@ -485,7 +485,7 @@ namespace AzMan
 
             //If Admin count is more than 1, then only allow deletion
             //else throw exception - Atleast 1 RM Admin should be present
-            if (GetRoleMembers("RM Administrator").Count > 1)
+            if (GetRoleMembers(AzDefinitions.RMAdministrator).Count > 1)
             {
                 whetherAdminLeftInSystem = true;
             }
@@ -718,11 +718,11 @@ namespace AzMan
             // rejected before anything is written.
             if (MemberType.Machine == member.Type)
             {
-                roleName = "AllMachines";
+                roleName = AzDefinitions.AllMachines;
             }
             else if (MemberType.User == member.Type)
             {
-                roleName = "AllUsers";
+                roleName = AzDefinitions.AllUsers;
             }
             else
             {
