@@ -241,7 +241,7 @@ namespace AzMan
         /// The flag decides whether a role that still has members may be deleted; the result
         /// reports whether a deletion took place.
         /// </summary>
-        bool DeleteRole(String roleName, bool allowDeleteOfPopulatedRole);
+        bool DeleteRole(String roleName, bool throwOnPopulatedRole);
         void UpdateRoleDescription(String roleName, String description);
 
         bool RoleExists(String roleName);
