@@ -734,7 +734,7 @@ namespace AzMan
                 // The member insert and the role membership are committed together only if
                 // Complete runs. Disposing the scope without Complete rolls back the work enlisted
                 // in it.
-                using (var db = new TransactionScope())
+                using (var scope = new TransactionScope())
                 {
                     // The last two arguments are always null from this method.
                     addedMember = azmanStoreProvider.MembershipStoreProvider.AddMember(member.Name, member.Type, member.Source, pswd, activate, member.Email, member.Comment, null, null);
@@ -750,7 +750,7 @@ namespace AzMan
 
                         //  * Transaction Complete was not invoked if any Exception was raised above.
                         //  * Once it is invoked, the transaction will be committed atomically, unless any subsequent exceptions raised.                                                                  
-                        db.Complete();
+                        scope.Complete();
                     }
                 }
             }
@@ -845,7 +845,7 @@ namespace AzMan
                 // the membership record. Links and permissions that refer to the member are gone
                 // before the member itself is deleted. Any exception skips Complete, and the whole
                 // scope rolls back.
-                using (var db = new TransactionScope())
+                using (var scope = new TransactionScope())
                 {
                     //First removing member itself from all the roles which the member is attached
                     try
@@ -918,7 +918,7 @@ namespace AzMan
 
                         //* Transaction Complete was not invoked if any Exception was raised above.
                         //* Once it is invoked, the transaction will be committed atomically, unless any subsequent exceptions raised.                                                                
-                        db.Complete();
+                        scope.Complete();
                     }
                     catch (Exception ex)
                     {
