@@ -329,9 +329,9 @@ namespace AzMan
                         // The checksum is computed after every field is set, so a field changed
                         // after this line would no longer match it.
                         rolePermission.UpdateCheckSum();
-                        var role = db.RoleSystemKeyPermissions.Add(rolePermission);
+                        db.RoleSystemKeyPermissions.Add(rolePermission);
                         db.Commit();
-                        return role;
+                        return rolePermission;
                     }
                 }
                 else
