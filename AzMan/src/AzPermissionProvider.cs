@@ -21,7 +21,7 @@ namespace AzMan
         private readonly string DefaultProviderDescription = "RM Authorization Manager Permission Provider"; // Pritatro.CommonCPS.ResourceRepository.Resources.AzMan_PermissionProviderDescription
 
         // These permissions always have to exist on the server
-        private readonly string[] PredifnedPermissions = new string[] { AzDefinitions.UploadSystemKey };
+        private readonly string[] PredefinedPermissions = new string[] { AzDefinitions.UploadSystemKey };
 
         public AzPermissionProvider()
         {
@@ -60,7 +60,7 @@ namespace AzMan
             using (AzPermissionRepository repository = new AzPermissionRepository())
             {
                 // Initialize and add predefined permissions
-                foreach (var permissionName in this.PredifnedPermissions)
+                foreach (var permissionName in this.PredefinedPermissions)
                 {
                     // Record exist, this will happen after first time
                     if (repository.Permissions.Exists(p => p.Name == permissionName))
