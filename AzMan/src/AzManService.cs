@@ -279,18 +279,18 @@ namespace AzMan
             }
             catch (InvalidOperationException ex)
             {
-                string excepotionMessage = String.Empty;
+                string exceptionMessage = String.Empty;
                 // The provider reports a duplicate name through the exception message, which must
                 // equal the enum member's name text. This comparison depends on that exact string.
                 if (ex.Message == InvalidOpException.RoleNameExist.ToString())
                 {
-                    excepotionMessage = string.Format(Resources.RMSU_Error_RoleName_Already_Exist);
+                    exceptionMessage = string.Format(Resources.RMSU_Error_RoleName_Already_Exist);
                 }
                 else
                 {
-                    excepotionMessage = string.Format(Resources.RMSU_Error_Could_not_create_role_Invalid_operation);
+                    exceptionMessage = string.Format(Resources.RMSU_Error_Could_not_create_role_Invalid_operation);
                 }
-                throw new Exception(excepotionMessage);
+                throw new Exception(exceptionMessage);
             }
             catch (Exception)
             {
@@ -863,22 +863,22 @@ namespace AzMan
                     catch (InvalidOperationException ex)
                     {
                         //If we have failed due to Admin Role
-                        string excepotionMessage = String.Empty;
+                        string exceptionMessage = String.Empty;
                         // RemoveUserFromRole raises the last-admin refusal as an
                         // InvalidOperationException whose message is the enum member's name. Any
                         // other InvalidOperationException gets the generic role-removal message.
                         if (ex.Message == InvalidOpException.CannotRemoveLastAdmin.ToString())
                         {
-                            excepotionMessage = Resources.Error_Cannot_Remove_Last_Admin;
+                            exceptionMessage = Resources.Error_Cannot_Remove_Last_Admin;
                         }
                         else
                         {
                             //If we have failed due to "all other reasons"  
-                            excepotionMessage = Resources.Unable_To_Remove_User_From_Roles;
+                            exceptionMessage = Resources.Unable_To_Remove_User_From_Roles;
                         }
                         // This is thrown inside the scope. The outer catch then wraps it again by
                         // appending its message to User_not_updated.
-                        throw new Exception(excepotionMessage);
+                        throw new Exception(exceptionMessage);
                     }
                     catch (Exception ex)
                     {
