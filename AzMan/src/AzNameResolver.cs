@@ -78,7 +78,7 @@ namespace AzMan
             SID_NAME_USE sidUse;
 
             // For error handling
-            int err = 0;
+            int err = WIN32_NO_ERROR;
 
             try
             {
