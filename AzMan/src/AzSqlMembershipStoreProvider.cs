@@ -549,23 +549,23 @@ namespace AzMan
                 {
                     string UserName = membershipUser.UserName;
 
-                    MembershipUser user1 = GetUser(UserName);
+                    MembershipUser user = GetUser(UserName);
                     users.Add(new AzMember()
                     {
                         Name = UserName,
                         Type = (MemberType)msUser.Type,
                         Source = (MemberSourceType)msUser.Source,
 
-                        Email = user1 != null ? user1.Email : "",
+                        Email = user != null ? user.Email : "",
                         Description = msUser.Description,
-                        Comment = (user1 != null ? user1.Comment : ""),
+                        Comment = (user != null ? user.Comment : ""),
 
                         CreationDate = msUser.CreationDate.ToShortDateString(),
                         LastModifiedDate = msUser.LastModifiedDate.ToShortDateString(),
 
                         IsActivated = msUser.IsActivated,
-                        IsLockedOut = user1 != null ? user1.IsLockedOut : false,
-                        IsApproved = user1 != null ? user1.IsApproved : false
+                        IsLockedOut = user != null ? user.IsLockedOut : false,
+                        IsApproved = user != null ? user.IsApproved : false
                     });
                 }
                 else
