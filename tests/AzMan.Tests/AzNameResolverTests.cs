@@ -6,7 +6,7 @@ namespace AzMan.Tests
     public class AzNameResolverTests
     {
         [Fact]
-        public void J14_AccountOfThisMachineResolves_UnknownDoesNot()
+        public void AccountOfThisMachineResolves_UnknownDoesNot()
         {
             Assert.True(AzNameResolver.IsNameResolveable("root"));
             Assert.True(AzNameResolver.IsNameResolveable(Environment.MachineName + "\\root"));

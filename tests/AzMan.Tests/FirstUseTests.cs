@@ -14,7 +14,7 @@ namespace AzMan.Tests
     public class FirstUseTests
     {
         [Fact]
-        public void J1_FirstUseSeedsSettingsPermissionAndUserRolesDefaults()
+        public void FirstUseSeedsSettingsPermissionAndUserRolesDefaults()
         {
             InOwnDomain(FirstUse, true);
         }
@@ -25,7 +25,7 @@ namespace AzMan.Tests
         /// store is mended, with the settings row and the role defaults that a first use writes.
         /// </summary>
         [Fact]
-        public void J1_FirstUseThatTheStoreFailedIsMadeAgain()
+        public void FirstUseThatTheStoreFailedIsMadeAgain()
         {
             InOwnDomain(FailedFirstUse, false);
         }
@@ -35,7 +35,7 @@ namespace AzMan.Tests
             string folder = Path.Combine(Path.GetTempPath(), "azman-" + Guid.NewGuid());
             if (folderExists)
                 Directory.CreateDirectory(folder);
-            AppDomain domain = AppDomain.CreateDomain("J1", null, AppDomain.CurrentDomain.SetupInformation);
+            AppDomain domain = AppDomain.CreateDomain("FirstUse", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
                 domain.SetData("DataDirectory", folder + Path.DirectorySeparatorChar);

@@ -19,7 +19,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J9_AddUserAndMachine_EachLandsInItsAllRole_GetByType()
+        public void AddUserAndMachine_EachLandsInItsAllRole_GetByType()
         {
             var user = store.AddUser("j9user");
             store.AddUser("j9machine", MemberType.Machine);
@@ -38,7 +38,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J9_UpdateMember_SavesCommentEmailApprovalAndActivation_AndUnlocks()
+        public void UpdateMember_SavesCommentEmailApprovalAndActivation_AndUnlocks()
         {
             store.AddUser("j9update");
             var member = service.GetMember("j9update");
@@ -64,7 +64,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J9_ResetNonDomainPassword_SetsItAndDeactivates()
+        public void ResetNonDomainPassword_SetsItAndDeactivates()
         {
             store.AddUser("j9reset");
 
@@ -77,7 +77,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J9_DeleteMember_RemovesItFromRolesStoreAndMembership()
+        public void DeleteMember_RemovesItFromRolesStoreAndMembership()
         {
             service.AddRole("J9 Role", "Deleted member's role", RoleType.User);
             store.AddUser("j9delete");
@@ -92,7 +92,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J9_DeleteMember_LastAdministratorRefused()
+        public void DeleteMember_LastAdministratorRefused()
         {
             foreach (var admin in service.GetRoleMembers(AzDefinitions.RMAdministrator).Select(m => m.Name).ToList())
             {
@@ -110,7 +110,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J10_MemberSystemKeyLinks_ReadRemoved_AndGoneWithTheMember()
+        public void MemberSystemKeyLinks_ReadRemoved_AndGoneWithTheMember()
         {
             store.AddUser("j10user");
             store.AddUser("j10other");

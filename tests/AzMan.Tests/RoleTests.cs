@@ -19,7 +19,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J2_RolesByScope_Assignable_OneRole_AndRolesForUser()
+        public void RolesByScope_Assignable_OneRole_AndRolesForUser()
         {
             service.AddRole("J2 Operators", "Operate", RoleType.User);
             service.AddRole("J2 Kiosks", "Kiosk machines", RoleType.Computer);
@@ -45,7 +45,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J3_AddRole_GetsDefaultPermissions_DuplicateRefused_MachineRoleWithout()
+        public void AddRole_GetsDefaultPermissions_DuplicateRefused_MachineRoleWithout()
         {
             service.AddRole("J3 Auditors", "Audit", RoleType.User);
 
@@ -60,7 +60,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J4_UpdateRole_ChangesTheDescription()
+        public void UpdateRole_ChangesTheDescription()
         {
             service.AddRole("J4 Role", "Before", RoleType.User);
 
@@ -70,7 +70,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J5_RemoveRole_DeletesItWithPermissionsKeyLinksAndMemberships()
+        public void RemoveRole_DeletesItWithPermissionsKeyLinksAndMemberships()
         {
             service.AddRole("J5 Role", "Doomed", RoleType.User);
             store.AddUser("j5user");
@@ -91,7 +91,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J6_AddAndRemoveMember_IsInRole_Members()
+        public void AddAndRemoveMember_IsInRole_Members()
         {
             service.AddRole("J6 Role", "Members", RoleType.User);
             store.AddUser("j6user");
@@ -109,7 +109,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J6_LastAdministratorStaysUnlessOverridden()
+        public void LastAdministratorStaysUnlessOverridden()
         {
             store.AddUser("j6admin1");
             service.AddUserToRole(AzDefinitions.RMAdministrator, "j6admin1");
@@ -128,7 +128,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J7_ReadAndGrantARolePermission()
+        public void ReadAndGrantARolePermission()
         {
             service.AddRole("J7 Role", "Uploaders", RoleType.User);
             var permission = Assert.Single(service.GetRolePermissions("J7 Role"));
@@ -143,7 +143,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J7_DeleteARolePermissionByRoleAndPermission()
+        public void DeleteARolePermissionByRoleAndPermission()
         {
             service.AddRole("J7 Removed", "Uploaders", RoleType.User);
             var permission = Assert.Single(service.GetRolePermissions("J7 Removed"));
@@ -154,7 +154,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J8_AddCheckAndRemoveASystemKeyOnARole_DuplicateRefused()
+        public void AddCheckAndRemoveASystemKeyOnARole_DuplicateRefused()
         {
             service.AddRole("J8 Role", "Key holders", RoleType.User);
             var key = StoreFixture.AddSystemKey("J8 key");

@@ -16,7 +16,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J11_SystemKeysAndAccessLevelsRead_UnknownKeyRefused()
+        public void SystemKeysAndAccessLevelsRead_UnknownKeyRefused()
         {
             var key = StoreFixture.AddSystemKey("J11 key");
 
@@ -29,7 +29,7 @@ namespace AzMan.Tests
         }
 
         [Fact]
-        public void J12_SwitchesReadAndWritten()
+        public void SwitchesReadAndWritten()
         {
             Assert.False(service.GetMachineAuthorizationSetting());
             Assert.False(service.GetUserAuthorizationSetting());
