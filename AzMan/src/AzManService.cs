@@ -111,8 +111,8 @@ namespace AzMan
             // AllUsers. These two roles are therefore left out of the roles offered for manual
             // assignment.
             var unAssignableRole = new string[]{
-                "AllMachines",
-                "AllUsers"            
+                AzDefinitions.AllMachines,
+                AzDefinitions.AllUsers            
             };
 
             // The names are compared with default string equality, so the exclusion is exact and
@@ -279,18 +279,18 @@ namespace AzMan
             }
             catch (InvalidOperationException ex)
             {
-                string excepotionMessage = String.Empty;
+                string exceptionMessage = String.Empty;
                 // The provider reports a duplicate name through the exception message, which must
                 // equal the enum member's name text. This comparison depends on that exact string.
                 if (ex.Message == InvalidOpException.RoleNameExist.ToString())
                 {
-                    excepotionMessage = string.Format(Resources.RMSU_Error_RoleName_Already_Exist);
+                    exceptionMessage = string.Format(Resources.RMSU_Error_RoleName_Already_Exist);
                 }
                 else
                 {
-                    excepotionMessage = string.Format(Resources.RMSU_Error_Could_not_create_role_Invalid_operation);
+                    exceptionMessage = string.Format(Resources.RMSU_Error_Could_not_create_role_Invalid_operation);
                 }
-                throw new Exception(excepotionMessage);
+                throw new Exception(exceptionMessage);
             }
             catch (Exception)
             {
@@ -445,7 +445,7 @@ namespace AzMan
                 //Check whether the role to be deleted is RMAdmin,
                 //if yes then check whether there is any other RMAdmin
                 //If No, then throw exception, else delete the RmAdmin'
-                if (roleName == "RM Administrator" && !whetherRemoveLastRMAdmin && (!CanRemoveAdminMember()))
+                if (roleName == AzDefinitions.RMAdministrator && !whetherRemoveLastRMAdmin && (!CanRemoveAdminMember()))
                 {
                     // The guard applies only to the exact name "RM Administrator" and only when
                     // the override flag is false. The message is the enum member's name, so
@@ -485,7 +485,7 @@ namespace AzMan
 
             //If Admin count is more than 1, then only allow deletion
             //else throw exception - Atleast 1 RM Admin should be present
-            if (GetRoleMembers("RM Administrator").Count > 1)
+            if (GetRoleMembers(AzDefinitions.RMAdministrator).Count > 1)
             {
                 whetherAdminLeftInSystem = true;
             }
@@ -718,11 +718,11 @@ namespace AzMan
             // rejected before anything is written.
             if (MemberType.Machine == member.Type)
             {
-                roleName = "AllMachines";
+                roleName = AzDefinitions.AllMachines;
             }
             else if (MemberType.User == member.Type)
             {
-                roleName = "AllUsers";
+                roleName = AzDefinitions.AllUsers;
             }
             else
             {
@@ -734,7 +734,7 @@ namespace AzMan
                 // The member insert and the role membership are committed together only if
                 // Complete runs. Disposing the scope without Complete rolls back the work enlisted
                 // in it.
-                using (var db = new TransactionScope())
+                using (var scope = new TransactionScope())
                 {
                     // The last two arguments are always null from this method.
                     addedMember = azmanStoreProvider.MembershipStoreProvider.AddMember(member.Name, member.Type, member.Source, pswd, activate, member.Email, member.Comment, null, null);
@@ -750,7 +750,7 @@ namespace AzMan
 
                         //  * Transaction Complete was not invoked if any Exception was raised above.
                         //  * Once it is invoked, the transaction will be committed atomically, unless any subsequent exceptions raised.                                                                  
-                        db.Complete();
+                        scope.Complete();
                     }
                 }
             }
@@ -845,7 +845,7 @@ namespace AzMan
                 // the membership record. Links and permissions that refer to the member are gone
                 // before the member itself is deleted. Any exception skips Complete, and the whole
                 // scope rolls back.
-                using (var db = new TransactionScope())
+                using (var scope = new TransactionScope())
                 {
                     //First removing member itself from all the roles which the member is attached
                     try
@@ -863,22 +863,22 @@ namespace AzMan
                     catch (InvalidOperationException ex)
                     {
                         //If we have failed due to Admin Role
-                        string excepotionMessage = String.Empty;
+                        string exceptionMessage = String.Empty;
                         // RemoveUserFromRole raises the last-admin refusal as an
                         // InvalidOperationException whose message is the enum member's name. Any
                         // other InvalidOperationException gets the generic role-removal message.
                         if (ex.Message == InvalidOpException.CannotRemoveLastAdmin.ToString())
                         {
-                            excepotionMessage = Resources.Error_Cannot_Remove_Last_Admin;
+                            exceptionMessage = Resources.Error_Cannot_Remove_Last_Admin;
                         }
                         else
                         {
                             //If we have failed due to "all other reasons"  
-                            excepotionMessage = Resources.Unable_To_Remove_User_From_Roles;
+                            exceptionMessage = Resources.Unable_To_Remove_User_From_Roles;
                         }
                         // This is thrown inside the scope. The outer catch then wraps it again by
                         // appending its message to User_not_updated.
-                        throw new Exception(excepotionMessage);
+                        throw new Exception(exceptionMessage);
                     }
                     catch (Exception ex)
                     {
@@ -918,7 +918,7 @@ namespace AzMan
 
                         //* Transaction Complete was not invoked if any Exception was raised above.
                         //* Once it is invoked, the transaction will be committed atomically, unless any subsequent exceptions raised.                                                                
-                        db.Complete();
+                        scope.Complete();
                     }
                     catch (Exception ex)
                     {
@@ -1288,7 +1288,7 @@ namespace AzMan
                         // Any CurrentRID other than 28 counts as initialised. The update method
                         // writes 1 for true and 28 for false, so a stored value such as 5 also
                         // reads as initialised.
-                        isAdminRoleInitialized = (storeAuthSettings.CurrentRID != 28);
+                        isAdminRoleInitialized = (storeAuthSettings.CurrentRID != AzDefinitions.InitialRIDSeed);
                     }
                 }
             }
@@ -1320,7 +1320,7 @@ namespace AzMan
                     {
                         // true stores 1 and false stores 28. This matches the test in
                         // IsAdminRoleInitialized.
-                        azUpdateRoleInitSettings.CurrentRID = (value == true ? 1 : 28);
+                        azUpdateRoleInitSettings.CurrentRID = (value == true ? 1 : AzDefinitions.InitialRIDSeed);
                     }
 
                     /*  Commit. This will ensure that ANY changes to the record
