@@ -182,7 +182,7 @@ namespace ASKAdminLib.Controls
                 {
                     CheckBox chk = CheckAndTextPair.Key;
                     TextBox txt = CheckAndTextPair.Value;
-                    if ((RangeValidationRule.CurrentTotalRangesCount < 200) && chk.IsChecked == true)
+                    if ((RangeValidationRule.CurrentTotalRangesCount < RangeValidationRule.MaxPool) && chk.IsChecked == true)
                     {
                         AddButtonObject.IsEnabled = true;
                         txt.IsEnabled = true;
@@ -251,7 +251,7 @@ namespace ASKAdminLib.Controls
             // RangeValidationRule.CurrentTotalRangesCount. The count box holds "0" whenever Add is
             // disabled and is raised to "1" when Add becomes enabled, so a click never asks for
             // zero rows.
-            if ((chkField.IsChecked == true) && (RangeValidationRule.CurrentTotalRangesCount < 200))
+            if ((chkField.IsChecked == true) && (RangeValidationRule.CurrentTotalRangesCount < RangeValidationRule.MaxPool))
             {
                 Add.IsEnabled = true;
                 NoOfRangesToAdd.IsEnabled = true;
@@ -436,7 +436,7 @@ namespace ASKAdminLib.Controls
                 if (myRanges.Count > TotalRangesCount)
                 {
                     //confirmed New ROW
-                    if (RangeValidationRule.CurrentTotalRangesCount >= 200)
+                    if (RangeValidationRule.CurrentTotalRangesCount >= RangeValidationRule.MaxPool)
                     {
                         e.Cancel = true;
                     }
@@ -911,7 +911,7 @@ namespace ASKAdminLib.Controls
                     dgRanges.ItemsSource = myRanges;
                     TotalRangesCount = 0;
                 }
-                if ((chkField.IsChecked == true) && (RangeValidationRule.CurrentTotalRangesCount < 200))
+                if ((chkField.IsChecked == true) && (RangeValidationRule.CurrentTotalRangesCount < RangeValidationRule.MaxPool))
                 {
                     NoOfRangesToAdd.Text = "1";
                 }
@@ -1032,7 +1032,7 @@ namespace ASKAdminLib.Controls
             // the count was at or over 200 before, or is at or over it after. This way every
             // panel's Add is enabled again once a removal brings the total back under the limit.
             bool IsMaxRangesReached = false;
-            if (RangeValidationRule.CurrentTotalRangesCount >= 200)
+            if (RangeValidationRule.CurrentTotalRangesCount >= RangeValidationRule.MaxPool)
             {
                 IsMaxRangesReached = true;
             }
@@ -1054,7 +1054,7 @@ namespace ASKAdminLib.Controls
             {
                 RangeValidationRule.CurrentTotalRangesCount = RangeValidationRule.CurrentTotalRangesCount + Count;
             }
-            if (IsMaxRangesReached || (RangeValidationRule.CurrentTotalRangesCount >= 200))
+            if (IsMaxRangesReached || (RangeValidationRule.CurrentTotalRangesCount >= RangeValidationRule.MaxPool))
             {
                 EnableOrDisableAdd();
             }
@@ -1080,33 +1080,33 @@ namespace ASKAdminLib.Controls
                 {
                     NewValue = NewValue * 2;
                     ValueAfterAllowToAdd = NewValue + RangeValidationRule.CurrentTotalRangesCount;
-                    if (ValueAfterAllowToAdd > 200)
+                    if (ValueAfterAllowToAdd > RangeValidationRule.MaxPool)
                     {
-                        NoOfRangesToAdd.Text = ((200 - RangeValidationRule.CurrentTotalRangesCount) / 2).ToString();
+                        NoOfRangesToAdd.Text = ((RangeValidationRule.MaxPool - RangeValidationRule.CurrentTotalRangesCount) / 2).ToString();
                     }
                 }
                 else
                 {
                     ValueAfterAllowToAdd = NewValue + RangeValidationRule.CurrentTotalRangesCount;
-                    if (ValueAfterAllowToAdd > 200)
+                    if (ValueAfterAllowToAdd > RangeValidationRule.MaxPool)
                     {
-                        NoOfRangesToAdd.Text = (200 - RangeValidationRule.CurrentTotalRangesCount).ToString();
+                        NoOfRangesToAdd.Text = (RangeValidationRule.MaxPool - RangeValidationRule.CurrentTotalRangesCount).ToString();
                     }
                 }
             }
             else
             {
                 ValueAfterAllowToAdd = NewValue + RangeValidationRule.CurrentTotalRangesCount;
-                if (ValueAfterAllowToAdd > 200)
+                if (ValueAfterAllowToAdd > RangeValidationRule.MaxPool)
                 {
-                    NoOfRangesToAdd.Text = (200 - RangeValidationRule.CurrentTotalRangesCount).ToString();
+                    NoOfRangesToAdd.Text = (RangeValidationRule.MaxPool - RangeValidationRule.CurrentTotalRangesCount).ToString();
                 }
             }
         }
         private void NoOfRangesToAdd_LostFocus(object sender, RoutedEventArgs e)
         {
             // At the shared limit the box is forced to "0". An emptied box becomes "1".
-            if (RangeValidationRule.CurrentTotalRangesCount >= 200)
+            if (RangeValidationRule.CurrentTotalRangesCount >= RangeValidationRule.MaxPool)
             {
                 NoOfRangesToAdd.Text = "0";
                 return;
