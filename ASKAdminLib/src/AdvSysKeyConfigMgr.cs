@@ -302,7 +302,7 @@ namespace ASKAdminLib
                     try
                     {
                         btnWrapper.PortNumber = portNum;
-                        success = btnWrapper.FindFirstBtn((short)255); // Look for all iButton types. Will return FALSE if no more devices are detected.
+                        success = btnWrapper.FindFirstBtn(255); // Look for all iButton types. Will return FALSE if no more devices are detected.
                         if (success == true)
                         {
                             while (success == true)
@@ -343,7 +343,7 @@ namespace ASKAdminLib
                 else // restore the cursor 
                 {
                     btnWrapper.PortNumber = productIndex;
-                    btnWrapper.FindFirstBtn((short)255);
+                    btnWrapper.FindFirstBtn(255);
                 }
             }
 

@@ -59,7 +59,7 @@ namespace ASKAdminLib.Controls
                 RowsToBeRemoved.Clear();
 
                 //If index is out of bounds, it is a brand new row and you should allow it
-                if ((CurrentDataGridRowIndex < 0) || ((int)CurrentDataGridRowIndex >= CurrentDataGridRanges.Count))
+                if ((CurrentDataGridRowIndex < 0) || (CurrentDataGridRowIndex >= CurrentDataGridRanges.Count))
                 {
                     IsValidRow = true;
                     IsRefreshGrid = true;
