@@ -373,7 +373,7 @@ namespace ASKAdminLib
                 if (result == MessageBoxResult.No)
                 {
                     bState = false;
-                    bRetvalue = 805339138u;
+                    bRetvalue = StatusCode.E_SET_PIN_CANCEL;
                 }
             }
             if (bState == true)
@@ -392,14 +392,14 @@ namespace ASKAdminLib
                         hkey.UpdatePassword(theWrapper, setPasswordWindow.NewPassword.Password);
                         // This code is returned only after UpdatePassword completes without
                         // throwing.
-                        bRetvalue = 805339137u;
+                        bRetvalue = StatusCode.E_SET_PIN_SUCCESS;
                     }
                     catch
                     {
                         System.Windows.MessageBox.Show(Resources.Password_Update_Error, Resources.Password_Update_Warning, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, m_mbOptions);
                         // An update failure returns the same code as a PIN failure in the dialog,
                         // after the user has been told.
-                        bRetvalue = 1342210049u;
+                        bRetvalue = StatusCode.E_ERROR_SET_PIN_FAILED;
                     }
                     finally
                     {
@@ -413,11 +413,11 @@ namespace ASKAdminLib
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                     //SetPassword Window handles the Cancel so just return TS PIN Canceled value
                     if (setPasswordWindow.LastPinState == ASKAdminLib.SetPassword.OperationState.PinCancel)
-                        bRetvalue = 805339138u;
+                        bRetvalue = StatusCode.E_SET_PIN_CANCEL;
                     //PIN FAIL received so retain the same PIN
                     //SetPassword Window handles the PIN FAIL sreen so just return PIN Canceled value
                     if (setPasswordWindow.LastPinState == ASKAdminLib.SetPassword.OperationState.PinFailed)
-                        bRetvalue = 1342210049u;
+                        bRetvalue = StatusCode.E_ERROR_SET_PIN_FAILED;
                     //when PIN is cancelled in the middle of operation
                     tempSerialNum = setPasswordWindow.TempSerialNumber;
                     System.Windows.Input.Mouse.OverrideCursor = null;
