@@ -362,7 +362,7 @@ namespace ASKAdminLib
             // while answering, and it is set again afterwards while device work runs.
             System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
             bool bState = true;
-            uint bRetvalue = 0;
+            uint retValue = 0;
             if (hkey.IsPasswordUpgradeNeeded)
             {
                 System.Windows.Input.Mouse.OverrideCursor = null;
@@ -373,7 +373,7 @@ namespace ASKAdminLib
                 if (result == MessageBoxResult.No)
                 {
                     bState = false;
-                    bRetvalue = StatusCode.E_SET_PIN_CANCEL;
+                    retValue = StatusCode.E_SET_PIN_CANCEL;
                 }
             }
             if (bState == true)
@@ -392,14 +392,14 @@ namespace ASKAdminLib
                         hkey.UpdatePassword(theWrapper, setPasswordWindow.NewPassword.Password);
                         // This code is returned only after UpdatePassword completes without
                         // throwing.
-                        bRetvalue = StatusCode.E_SET_PIN_SUCCESS;
+                        retValue = StatusCode.E_SET_PIN_SUCCESS;
                     }
                     catch
                     {
                         System.Windows.MessageBox.Show(Resources.Password_Update_Error, Resources.Password_Update_Warning, MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK, m_mbOptions);
                         // An update failure returns the same code as a PIN failure in the dialog,
                         // after the user has been told.
-                        bRetvalue = StatusCode.E_ERROR_SET_PIN_FAILED;
+                        retValue = StatusCode.E_ERROR_SET_PIN_FAILED;
                     }
                     finally
                     {
@@ -413,18 +413,18 @@ namespace ASKAdminLib
                     System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                     //SetPassword Window handles the Cancel so just return TS PIN Canceled value
                     if (setPasswordWindow.LastPinState == ASKAdminLib.SetPassword.OperationState.PinCancel)
-                        bRetvalue = StatusCode.E_SET_PIN_CANCEL;
+                        retValue = StatusCode.E_SET_PIN_CANCEL;
                     //PIN FAIL received so retain the same PIN
                     //SetPassword Window handles the PIN FAIL sreen so just return PIN Canceled value
                     if (setPasswordWindow.LastPinState == ASKAdminLib.SetPassword.OperationState.PinFailed)
-                        bRetvalue = StatusCode.E_ERROR_SET_PIN_FAILED;
+                        retValue = StatusCode.E_ERROR_SET_PIN_FAILED;
                     //when PIN is cancelled in the middle of operation
                     tempSerialNum = setPasswordWindow.TempSerialNumber;
                     System.Windows.Input.Mouse.OverrideCursor = null;
                 }
             }
             System.Windows.Input.Mouse.OverrideCursor = null;
-            return bRetvalue;
+            return retValue;
         }
 
         /// <summary>
