@@ -509,7 +509,7 @@ namespace ASKAdminLib
                     // The "RecordNotFound" entry in Data lets callers tell a missing level apart
                     // from other failures.
                     System.Exception ex = new Exception(string.Format(Resources.Access_Record_Not_Found, ""));
-                    ex.Data.Add("RecordNotFound", "RecordNotFound");
+                    ex.Data.Add(ErrorDefinition.RecordNotFound, ErrorDefinition.RecordNotFound);
                     throw ex;
                 }
             }
@@ -528,7 +528,7 @@ namespace ASKAdminLib
                 else
                 {
                     System.Exception ex = new Exception(string.Format(Resources.Access_Record_Not_Found, name));
-                    ex.Data.Add("RecordNotFound", "RecordNotFound");
+                    ex.Data.Add(ErrorDefinition.RecordNotFound, ErrorDefinition.RecordNotFound);
                     throw ex;
                 }
             }
