@@ -570,10 +570,10 @@ namespace ASKAdminLib
                     string accessLevelName = memKeyPermission.AzSystemKeyPermission.AzAccessLevel?.Name;
                     bool shouldRemAccessLevel = false;
 
-                    List<AzSystemKeyPermission> sysKeyPermissionCount = repository.SystemKeyPermissions.GetAll(p => p.AccessLevel_ID == azAccLvlId, x => x.ID, SortOrder.Descending).ToList<AzSystemKeyPermission>();
+                    List<AzSystemKeyPermission> sysKeyPermissions = repository.SystemKeyPermissions.GetAll(p => p.AccessLevel_ID == azAccLvlId, x => x.ID, SortOrder.Descending).ToList<AzSystemKeyPermission>();
                     // A limited access level is removed only when exactly one key uses it, which is the
                     // key being deleted here; the shared unlimited levels are kept.
-                    if ((sysKeyPermissionCount != null) && (sysKeyPermissionCount.Count == 1)
+                    if ((sysKeyPermissions != null) && (sysKeyPermissions.Count == 1)
                         && (accessLevelName != Resources.Unlimited_Access_ID) && (accessLevelName != Resources.Unlimited_Access_Without_Write_Protect_ID))
                     {
                         shouldRemAccessLevel = true;
