@@ -80,7 +80,7 @@ namespace ASKAdminLib
                 return;
             }
             sysKeyPerm.AzAccessLevel = parent.AccessLevelList.Where(p => p.ID == sysKeyPerm.AccessLevel_ID).FirstOrDefault();
-            parent.SystemKeyPermisionList.Add(new AzUISystemKeyPermission(sysKeyPerm));
+            parent.SystemKeyPermissionList.Add(new AzUISystemKeyPermission(sysKeyPerm));
             parent.AddMessageToMessageBox(OpResult.Success, string.Format(AppResources.System_Key_Successfully_Added, name));
             NavigationService.GoBack();
         }

@@ -13,7 +13,7 @@ namespace ASKAdminLib
 
         public AzUISystemKeyPermission(AzSystemKeyPermission sysKeyPermission, bool isValid, bool isExpired)
         {
-            DBOject = sysKeyPermission;
+            DBObject = sysKeyPermission;
             IsValid = isValid;
             IsExpired = isExpired;
         }
@@ -30,7 +30,7 @@ namespace ASKAdminLib
 
         #region Properties
 
-        public AzSystemKeyPermission DBOject { get; private set; }
+        public AzSystemKeyPermission DBObject { get; private set; }
 
         public bool IsValid { get; private set; }
 
@@ -43,32 +43,32 @@ namespace ASKAdminLib
 
         public string Name
         {
-            get { return DBOject.Name; }
+            get { return DBObject.Name; }
         }
 
         public int SystemID
         {
-            get { return DBOject.SystemID; }
+            get { return DBObject.SystemID; }
         }
 
         public int KeyType
         {
-            get { return DBOject.KeyType; }
+            get { return DBObject.KeyType; }
         }
 
         public bool NeverExpires
         {
-            get { return DBOject.NeverExpires; }
+            get { return DBObject.NeverExpires; }
         }
 
         public DateTime? ExpirationDate
         {
-            get { return DBOject.ExpirationDate; }
+            get { return DBObject.ExpirationDate; }
         }
 
         public KeyDataSource Source
         {
-            get { return (KeyDataSource)DBOject.Source; }
+            get { return (KeyDataSource)DBObject.Source; }
         }
 
         #endregion

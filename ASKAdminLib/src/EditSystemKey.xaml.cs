@@ -24,7 +24,7 @@ namespace ASKAdminLib
             this.parent = parent;
             this.rec = rec;
 
-            accessLevelEditorPage = new PageAccessLevelEditor(parent, SecurityDocument.GetAccessRecord(rec.DBOject.AzAccessLevel.Name));
+            accessLevelEditorPage = new PageAccessLevelEditor(parent, SecurityDocument.GetAccessRecord(rec.DBObject.AzAccessLevel.Name));
             // The range fields' log lines go to the screen's message list.
             accessLevelEditorPage.AddHandler(Controls.UCRangeField.LogEvent, new RoutedEventHandler(parent.EventMessage_Log));
             // As after loading a master key, the access level can be changed only with the key's master loaded.
@@ -60,7 +60,7 @@ namespace ASKAdminLib
             AzSystemKeyPermission sysKeyPerm = null;
             try
             {
-                sysKeyPerm = SecurityDocument.UpdateSystemKeyPermissionToDB(rec.DBOject, name, accessRecord, neverExpires, expDate);
+                sysKeyPerm = SecurityDocument.UpdateSystemKeyPermissionToDB(rec.DBObject, name, accessRecord, neverExpires, expDate);
             }
             catch (Exception ex)
             {
@@ -76,7 +76,7 @@ namespace ASKAdminLib
                 return;
             }
             // Replacing the row shows the saved values in the list.
-            parent.SystemKeyPermisionList[parent.SystemKeyPermisionList.IndexOf(rec)] = new AzUISystemKeyPermission(sysKeyPerm);
+            parent.SystemKeyPermissionList[parent.SystemKeyPermissionList.IndexOf(rec)] = new AzUISystemKeyPermission(sysKeyPerm);
             parent.AddMessageToMessageBox(OpResult.Success, string.Format(AppResources.System_Key_Successfully_Updated, name));
             NavigationService.GoBack();
         }

@@ -210,7 +210,7 @@ namespace ASKAdminLib
                 bool deleteFailed = true;
                 try
                 {
-                    SecurityDocument.DeleteSystemKeyPermissionToDB(obj.DBOject.ID);
+                    SecurityDocument.DeleteSystemKeyPermissionToDB(obj.DBObject.ID);
                     deleteFailed = false;
                 }
                 catch (DbUpdateException keyProblem)
@@ -230,9 +230,9 @@ namespace ASKAdminLib
                 finally
                 {
                     // The key leaves the parent's list only when its database delete succeeded.
-                    if (!deleteFailed && parent.SystemKeyPermisionList != null)
+                    if (!deleteFailed && parent.SystemKeyPermissionList != null)
                     {
-                        parent.SystemKeyPermisionList.Remove(obj);
+                        parent.SystemKeyPermissionList.Remove(obj);
                     }
                 }
             }

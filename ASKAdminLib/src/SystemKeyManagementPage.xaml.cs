@@ -62,7 +62,7 @@ namespace ASKAdminLib
         private ObservableCollection<AccessRecord> accessLevelRecordList = new ObservableCollection<AccessRecord>();
         private AccessLevelDataRecordSet RsAccess = Global.m_persistentData.SystemWideACLRecSet;
 
-        private ObservableCollection<AzUISystemKeyPermission> mSystemKeyPermisionList = new ObservableCollection<AzUISystemKeyPermission>();
+        private ObservableCollection<AzUISystemKeyPermission> mSystemKeyPermissionList = new ObservableCollection<AzUISystemKeyPermission>();
 
         public string m_strInitialLanguage = "en";
         public string m_strNewLanguage = "en";
@@ -124,7 +124,7 @@ namespace ASKAdminLib
                             var accessLevel = AccessLevelList.Where(p => (sysKey.AccessLevel_ID != null && p.ID == sysKey.AccessLevel_ID)).FirstOrDefault();
                             sysKey.AzAccessLevel = accessLevel;
                             var  newPerm = new AzUISystemKeyPermission(sysKey, validStatus, isExpired);
-                            mSystemKeyPermisionList.Add(newPerm);
+                            mSystemKeyPermissionList.Add(newPerm);
                         }
                     }
 
@@ -959,9 +959,9 @@ namespace ASKAdminLib
             set { serialNumOfLastAccessedDevice = value; }
         }
 
-        public ObservableCollection<AzUISystemKeyPermission> SystemKeyPermisionList
+        public ObservableCollection<AzUISystemKeyPermission> SystemKeyPermissionList
         {
-            get { return mSystemKeyPermisionList; }
+            get { return mSystemKeyPermissionList; }
         }
 
         public ObservableCollection<AzAccessLevel> AccessLevelList
@@ -1297,7 +1297,7 @@ namespace ASKAdminLib
                         var accessLevel = ((SystemKeyManagementPage)this.DataContext).AccessLevelList.
                                         Where(p => (sysKeyPerm.AccessLevel_ID != null && p.ID == sysKeyPerm.AccessLevel_ID)).FirstOrDefault();
                         sysKeyPerm.AzAccessLevel = accessLevel;
-                        ((SystemKeyManagementPage)this.DataContext).SystemKeyPermisionList.Add(new AzUISystemKeyPermission(sysKeyPerm));
+                        ((SystemKeyManagementPage)this.DataContext).SystemKeyPermissionList.Add(new AzUISystemKeyPermission(sysKeyPerm));
                         AddMessageToMessageBox(OpResult.Success, string.Format(AppResources.System_Key_Successfully_Imported, keyDataRecord.SystemID.ToString("X") + "_" + tempHKey.SerialNumber));
                     }
                     else
@@ -1357,7 +1357,7 @@ namespace ASKAdminLib
                            var accessLevel = ((SystemKeyManagementPage)this.DataContext).AccessLevelList.
                                            Where(p => (sysKeyPerm.AccessLevel_ID != null && p.ID == sysKeyPerm.AccessLevel_ID)).FirstOrDefault();
                            sysKeyPerm.AzAccessLevel = accessLevel;
-                           ((SystemKeyManagementPage)this.DataContext).SystemKeyPermisionList.Add(new AzUISystemKeyPermission(sysKeyPerm));
+                           ((SystemKeyManagementPage)this.DataContext).SystemKeyPermissionList.Add(new AzUISystemKeyPermission(sysKeyPerm));
                            AddMessageToMessageBox(OpResult.Success, string.Format(AppResources.System_Key_Successfully_Imported, AppResources.LSWK + "_" + keyID.ToString("X")));
                        }
                        else
@@ -1503,7 +1503,7 @@ namespace ASKAdminLib
                                     var accessLevelNew = ((SystemKeyManagementPage)this.DataContext).AccessLevelList.
                                                 Where(p => (newSystemKeyPerm.AccessLevel_ID != null && p.ID == newSystemKeyPerm.AccessLevel_ID)).FirstOrDefault();
                                     newSystemKeyPerm.AzAccessLevel = accessLevelNew;
-                                    ((SystemKeyManagementPage)this.DataContext).SystemKeyPermisionList.Add(new AzUISystemKeyPermission(newSystemKeyPerm));
+                                    ((SystemKeyManagementPage)this.DataContext).SystemKeyPermissionList.Add(new AzUISystemKeyPermission(newSystemKeyPerm));
                                     AddMessageToMessageBox(OpResult.Success, string.Format(AppResources.System_Key_Successfully_Imported, importExSysKeyPage.txtBoxSysKeyName.Text));
                                 }
                                 else
