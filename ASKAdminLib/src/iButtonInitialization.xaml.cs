@@ -18,7 +18,7 @@ namespace ASKAdminLib
         /// Stays DateTime.MinValue, and SelectedOp stays ReplyCancel, unless a date was confirmed
         /// with btnInit.
         /// </summary>
-        private DateTime m_strDate = DateTime.MinValue;
+        private DateTime m_dtExpirationDate = DateTime.MinValue;
         private ReplyState m_LastState = ReplyState.ReplyCancel;
         private ASKAdminMainPage m_parent;
 
@@ -86,7 +86,7 @@ namespace ASKAdminLib
         /// </summary>
         public DateTime SelectedExpirationDate
         {
-            get { return m_strDate; }
+            get { return m_dtExpirationDate; }
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace ASKAdminLib
             // A date is required; without one the dialog stays open after the message.
             if (dpMyPicker.SelectedDate.HasValue) 
             {
-                m_strDate = dpMyPicker.SelectedDate.Value;
+                m_dtExpirationDate = dpMyPicker.SelectedDate.Value;
                 m_LastState = ReplyState.ReplyInitialize;
                 Close();
             }
