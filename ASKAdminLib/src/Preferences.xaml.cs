@@ -246,20 +246,19 @@ namespace ASKAdminLib
             // unchanged.
             strLang = this.MapCultureNameToSelection(strLang, true);
 
-            string strPreferencesFileBak = m_PreferencesFile;
             try
             {
                 // If there is a file, erase it, then create a new in it's place
-                if (File.Exists(strPreferencesFileBak))
+                if (File.Exists(m_PreferencesFile))
                 {
                     // The old file is deleted first, so a failure between here and the write
                     // leaves no preferences file at all.
-                    File.Delete(strPreferencesFileBak);
+                    File.Delete(m_PreferencesFile);
                 }
 
                 // Save to disk the current settings - for future calls
                 using (FileStream s =
-                    File.Open(strPreferencesFileBak, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
+                    File.Open(m_PreferencesFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None))
                 {
                     // Write the new values
                     byte[] bData = new UTF8Encoding(true).GetBytes(strLang + ", " + strTheme + ", " + bExportSetting.ToString());
