@@ -627,7 +627,7 @@ namespace ASKAdminLib
         private void EnterCommand_KeyUp(object sender, KeyEventArgs e)
         {
             // If the Enter key is pressed, apply the changes.
-            if ((e.Key == Key.Return) || (e.Key == Key.Return))
+            if ((e.Key == Key.Return) || (e.Key == Key.Enter))
             {
                 // The KeyEventArgs is passed as the RoutedEventArgs of the click handler, so Enter
                 // follows the same apply, save and close path as the OK button.
