@@ -38,7 +38,7 @@ namespace ASKAdminLib.Controls
         public static string ButtonPressedBackground = ButtonClass + ControlState.Pressed + ControlColor.Background;
         public static string ButtonPressedForeground = ButtonClass + ControlState.Pressed + ControlColor.Foreground;
         public static string ButtonHoverBackground = ButtonClass + ControlState.Hover + ControlColor.Background;
-        public static string ButtonHoveForeground = ButtonClass + ControlState.Hover + ControlColor.Foreground;
+        public static string ButtonHoverForeground = ButtonClass + ControlState.Hover + ControlColor.Foreground;
         public static string ButtonInValidBackground = ButtonClass + ControlState.InValid + ControlColor.Background;
         public static string ButtonInValidForeground = ButtonClass + ControlState.InValid + ControlColor.Foreground;
 
