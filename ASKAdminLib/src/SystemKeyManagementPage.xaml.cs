@@ -1276,7 +1276,7 @@ namespace ASKAdminLib
                         // gets two distinct names.
                         sysKeyPerm = SecurityDocument.AddSystemKeyPermissionToDB(keyDataRecord.SystemID.ToString("X")+"_"+tempHKey.SerialNumber, 
                                                                                 keyDataRecord.SystemID, keyDataRecord.KeyType,
-                                                                                accessRecord, false, tempHKey.ExpirationDate, 0, tempHKey.SerialNumber);
+                                                                                accessRecord, false, tempHKey.ExpirationDate, (int)KeyDataSource.IBUTTON_IMPORT, tempHKey.SerialNumber);
                         
                     }
                     catch(Exception ex)
@@ -1484,7 +1484,7 @@ namespace ASKAdminLib
                                     // passes 2, the iButton import passes 0 and the legacy file
                                     // import passes 1.
                                     newSystemKeyPerm = SecurityDocument.AddSystemKeyPermissionToDB(importExSysKeyPage.txtBoxSysKeyName.Text, systemID, systemType,
-                                                accessLevel, false, expirationDate, 2);
+                                                accessLevel, false, expirationDate, (int)KeyDataSource.FILE_IMPORT);
                                 }
                                 catch(Exception ex) 
                                 {
