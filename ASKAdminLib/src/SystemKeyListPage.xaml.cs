@@ -73,7 +73,6 @@ namespace ASKAdminLib
         /// </summary>
         private string FormatDateTime(DateTime date)
         {
-            string strResult = "";
             string minute = "";
             string second = "";
 
@@ -91,9 +90,7 @@ namespace ASKAdminLib
                 second = second.Insert(0, "0");
             }
 
-            strResult = hr.ToString() + ":" + minute + ":" + second;
-
-            return strResult;
+            return hr.ToString() + ":" + minute + ":" + second;
         }
 
         private childItem FindVisualChild<childItem>(DependencyObject obj)
