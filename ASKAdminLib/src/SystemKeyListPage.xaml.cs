@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Collections.ObjectModel;
 using System.Threading;
 using Microsoft.Win32;
-using SysEvMgr = System.Windows.Threading.Dispatcher;
 using ASK.Core;
 using ASK.Interface;
 using ResourceRepository = Pritatro.CommonCPS.ResourceRepository;
