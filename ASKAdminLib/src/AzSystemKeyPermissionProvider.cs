@@ -509,7 +509,7 @@ namespace ASKAdminLib
                     // The "RecordNotFound" entry in Data lets callers tell a missing level apart
                     // from other failures.
                     System.Exception ex = new Exception(string.Format(Resources.Access_Record_Not_Found, ""));
-                    ex.Data.Add("RecordNotFound", "RecordNotFound");
+                    ex.Data.Add(ErrorDefinition.RecordNotFound, ErrorDefinition.RecordNotFound);
                     throw ex;
                 }
             }
@@ -528,7 +528,7 @@ namespace ASKAdminLib
                 else
                 {
                     System.Exception ex = new Exception(string.Format(Resources.Access_Record_Not_Found, name));
-                    ex.Data.Add("RecordNotFound", "RecordNotFound");
+                    ex.Data.Add(ErrorDefinition.RecordNotFound, ErrorDefinition.RecordNotFound);
                     throw ex;
                 }
             }
@@ -570,10 +570,10 @@ namespace ASKAdminLib
                     string accessLevelName = memKeyPermission.AzSystemKeyPermission.AzAccessLevel?.Name;
                     bool shouldRemAccessLevel = false;
 
-                    List<AzSystemKeyPermission> sysKeyPermissionCount = repository.SystemKeyPermissions.GetAll(p => p.AccessLevel_ID == azAccLvlId, x => x.ID, SortOrder.Descending).ToList<AzSystemKeyPermission>();
+                    List<AzSystemKeyPermission> sysKeyPermissions = repository.SystemKeyPermissions.GetAll(p => p.AccessLevel_ID == azAccLvlId, x => x.ID, SortOrder.Descending).ToList<AzSystemKeyPermission>();
                     // A limited access level is removed only when exactly one key uses it, which is the
                     // key being deleted here; the shared unlimited levels are kept.
-                    if ((sysKeyPermissionCount != null) && (sysKeyPermissionCount.Count == 1)
+                    if ((sysKeyPermissions != null) && (sysKeyPermissions.Count == 1)
                         && (accessLevelName != Resources.Unlimited_Access_ID) && (accessLevelName != Resources.Unlimited_Access_Without_Write_Protect_ID))
                     {
                         shouldRemAccessLevel = true;

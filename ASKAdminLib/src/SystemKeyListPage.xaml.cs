@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Collections.ObjectModel;
 using System.Threading;
 using Microsoft.Win32;
-using SysEvMgr = System.Windows.Threading.Dispatcher;
 using ASK.Core;
 using ASK.Interface;
 using ResourceRepository = Pritatro.CommonCPS.ResourceRepository;
@@ -73,7 +72,6 @@ namespace ASKAdminLib
         /// </summary>
         private string FormatDateTime(DateTime date)
         {
-            string strResult = "";
             string minute = "";
             string second = "";
 
@@ -91,9 +89,7 @@ namespace ASKAdminLib
                 second = second.Insert(0, "0");
             }
 
-            strResult = hr.ToString() + ":" + minute + ":" + second;
-
-            return strResult;
+            return hr.ToString() + ":" + minute + ":" + second;
         }
 
         private childItem FindVisualChild<childItem>(DependencyObject obj)
@@ -210,7 +206,7 @@ namespace ASKAdminLib
                 bool deleteFailed = true;
                 try
                 {
-                    SecurityDocument.DeleteSystemKeyPermissionToDB(obj.DBOject.ID);
+                    SecurityDocument.DeleteSystemKeyPermissionToDB(obj.DBObject.ID);
                     deleteFailed = false;
                 }
                 catch (DbUpdateException keyProblem)
@@ -230,9 +226,9 @@ namespace ASKAdminLib
                 finally
                 {
                     // The key leaves the parent's list only when its database delete succeeded.
-                    if (!deleteFailed && parent.SystemKeyPermisionList != null)
+                    if (!deleteFailed && parent.SystemKeyPermissionList != null)
                     {
-                        parent.SystemKeyPermisionList.Remove(obj);
+                        parent.SystemKeyPermissionList.Remove(obj);
                     }
                 }
             }
